@@ -466,7 +466,7 @@ public class SelectManager : MonoBehaviour
             // With no input held, the strip eases toward the exact x of the centred slot, and
             // every other toy's highlight is cleared.
             float t2 = -(toyIndex * forBalazs - (MenuManager.instance.enabledToysCounter - 1) * forBalazs / 2);
-            float t = Mathf.Abs(myImage.transform.localPosition.x - t2);
+            t = Mathf.Abs(myImage.transform.localPosition.x - t2);
             myImage.transform.localPosition = Vector3.MoveTowards(myImage.transform.localPosition, Vector3.right * t2, Mathf.Min(t * 0.8f, 120 * Time.deltaTime));
 
             for (int i = 0; i < MenuManager.instance.enabledToysCounter; i++)

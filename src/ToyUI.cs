@@ -502,10 +502,10 @@ public class ToyUI : MonoBehaviour
         float gecimunka = (MenuManager.instance.enabledToysCounter - 1) / 2.0f;
         // Offset in card widths between this card and the selected index; its rounded size is how
         // many steps the strip moves.
-        float deltaOffSet = this.transform.localPosition.x / SelectManager.instance.forValnomex + gecimunka - SelectManager.instance.toyIndex;
+        float deltaOffSet = this.transform.localPosition.x / SelectManager.instance.forBalazs + gecimunka - SelectManager.instance.toyIndex;
 
         SelectManager.instance.moveToNextToy = Mathf.RoundToInt(Mathf.Abs(deltaOffSet));
-        SelectManager.instance.tempPos = SelectManager.instance.myImage.transform.localPosition - Vector3.right * SelectManager.instance.forValnomex * deltaOffSet;
+        SelectManager.instance.tempPos = SelectManager.instance.myImage.transform.localPosition - Vector3.right * SelectManager.instance.forBalazs * deltaOffSet;
     }
 
     public void RepairToy(GameObject toPanel)
@@ -542,7 +542,7 @@ public class ToyUI : MonoBehaviour
         // Past the last toy the strip stays put instead of moving beyond the list.
         if (ToyUIManager.instance.toyIndex + 1 < SelectManager.instance.GetListLength())
         {
-            SelectManager.instance.tempPos = SelectManager.instance.myImage.transform.localPosition - Vector3.right * SelectManager.instance.forValnomex * SelectManager.instance.moveToNextToy;
+            SelectManager.instance.tempPos = SelectManager.instance.myImage.transform.localPosition - Vector3.right * SelectManager.instance.forBalazs * SelectManager.instance.moveToNextToy;
         }
         else
         {

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class Map : MonoBehaviour {
+	public bool active = true;
+
+	public void SetMapActive () {
+		gameObject.SetActive (active);
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public static class SoundRandomParameterHandler {
+
+	public static float GetRandomPitch (float min, float max) {
+		return Random.Range (min, max);
+	}
+}
