@@ -735,11 +735,11 @@ public class MapGenerator : MonoBehaviour
 		{
 			// Filler amount falls linearly from maximumAmount at minimumDifficulty to
 			// minimumAmount at maximumDifficulty. Example: min 0.1, max 0.7, amounts 0..5,
-			// difficulty 0.4 gives s=0.5 and floor(1 + 0.5*5) = 3. The epsilon keeps s=0 from
+			// difficulty 0.4 gives s=0.5 and floor(1 + 0.5*5) = 3. The 0.001 keeps s=0 from
 			// reaching maximumAmount+1.
 			float s = (difficulty - this.minimumDifficulty) / (this.maximumDifficulty - this.minimumDifficulty);
 
-			int amount = Mathf.FloorToInt ((1 + (1 - s) * (this.maximumAmount - this.minimumAmount - Mathf.Epsilon)));
+			int amount = Mathf.FloorToInt ((1 + (1 - s) * (this.maximumAmount - this.minimumAmount - 0.001f)));
 			if (amount > 0)
 			{
 				SpawnFillerChunk (amount, nextChunk);

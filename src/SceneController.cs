@@ -11,7 +11,9 @@ public class SceneController : MonoBehaviour {
 	void Awake () {
 		instance = this;
 		// A run starts at the character select's start button, and its music with it.
-		CharacterSelectMenu.onStartButton += (sender, e) => MusicHandler.instance.PlayRandomMusicTheme ();
+		CharacterSelectMenu.onStartButton += (sender, e) => {
+			if (MusicHandler.instance != null) MusicHandler.instance.PlayRandomMusicTheme ();
+		};
 	}
 
 	public void GoToGame () {

@@ -45,13 +45,13 @@ public class AndroidInventory {
 
 public class AndroidInAppPurchaseManager : SA_Singleton<AndroidInAppPurchaseManager> {
 	public static event Action<BillingResult> ActionProductPurchased, ActionProductConsumed, ActionBillingSetupFinished, ActionRetrieveProducsFinished;
-	static HashSet<string> paid = new HashSet<string> ();
+	HashSet<string> paid = new HashSet<string> ();
 	List<string> skus = new List<string> ();
 	public AndroidInventory Inventory = new AndroidInventory ();
 
 	// Host: the test's own payment for a product; it is then owned until consumed, and its purchases succeed.
 	public static void MarkPaid (string SKU) {
-		paid.Add (SKU);
+		Instance.paid.Add (SKU);
 		if (!Instance.Inventory.IsProductPurchased (SKU)) Instance.Inventory.Purchases.Add (new GooglePurchaseTemplate { SKU = SKU });
 	}
 

@@ -19,6 +19,25 @@ namespace UnityEngine {
 		static readonly Dictionary<int, Action> scenes = new Dictionary<int, Action> ();
 		static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo> ();
 
+		static readonly List<KeyValuePair<FieldInfo, object>> statics = new List<KeyValuePair<FieldInfo, object>> ();
+
+		static Engine () {
+			AppDomain.CurrentDomain.AssemblyLoad += (sender, e) => Keep (e.LoadedAssembly);
+			foreach (var a in AppDomain.CurrentDomain.GetAssemblies ()) Keep (a);
+		}
+
+		// Notes the first values of the static fields of the scripts (assemblies that use the engine) and of the plugin stand-ins.
+		static void Keep (Assembly a) {
+			bool engine = a == typeof (Engine).Assembly;
+			if (!engine && Array.Find (a.GetReferencedAssemblies (), n => n.Name == "UnityEngine") == null) return;
+			Type[] types;
+			try { types = a.GetTypes (); } catch (ReflectionTypeLoadException e) { types = Array.FindAll (e.Types, t => t != null); }
+			foreach (var t in types)
+				if (!t.ContainsGenericParameters && (!engine || t.Namespace == null))
+					foreach (var f in t.GetFields (BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+						if (!f.IsLiteral && !f.IsInitOnly) lock (statics) statics.Add (new KeyValuePair<FieldInfo, object> (f, f.GetValue (null)));
+		}
+
 		public static void RegisterScene (int index, Action build) { scenes[index] = build; }
 
 		// Destroys what DontDestroyOnLoad did not keep, builds the scene, then wakes its objects in creation order.
@@ -85,7 +104,14 @@ namespace UnityEngine {
 			coroutines.RemoveAll (c => c.done);
 		}
 
+		// A new play session: the old objects are gone (null to scripts) and the scripts' and plugins' static
+		// fields are back at their first values, as after Unity's domain reload.
 		public static void Reset () {
+			foreach (var g in all) {
+				foreach (var c in g.components) c.destroyed = true;
+				g.destroyed = true;
+			}
+			lock (statics) foreach (var s in statics) s.Key.SetValue (null, s.Value);
 			all.Clear ();
 			behaviours.Clear ();
 			coroutines.Clear ();

@@ -47,7 +47,17 @@ namespace UnityEngine.UI {
 
 	public class ScrollRect : MonoBehaviour {
 		public RectTransform content;
-		public float verticalNormalizedPosition;
+		float vertical = 1;
+		// Like Unity's, the content moves by the part of its height that the view does not show (1 top, 0 bottom).
+		public float verticalNormalizedPosition {
+			get { return vertical; }
+			set {
+				vertical = value;
+				Vector3 p = content.localPosition;
+				p.y = (1 - value) * Mathf.Max (0, content.sizeDelta.y - ((RectTransform)transform).sizeDelta.y);
+				content.localPosition = p;
+			}
+		}
 	}
 
 	public class GraphicRaycaster : MonoBehaviour { }
