@@ -316,7 +316,7 @@ public class MapGenerator : MonoBehaviour
 		BrimetroController.instance.Reset ();
 		this.firstFewChunks.Clear ();
 
-		foreach (Chunk chunk in this.generatedChunks)
+		foreach (Chunk chunk in this.generatedChunks.ToArray ())
 		{
 			if (chunk != null)
 			{
