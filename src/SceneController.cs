@@ -29,6 +29,7 @@ public class SceneController : MonoBehaviour {
 		Op.isFirstSession = false;
 		if (MenuManager.instance != null) {
 			root.SetActive (false);
+			SelectManager.instance.DeSetEnabledToys ();
 			MenuManager.instance.ChangePanel (CalendarManager.instance.shelfScreenObject);
 			// The bar shows the saved coins and counts the run's coins up as the circle opens.
 			MenuManager.instance.AddCoins (coins, 1f, 0.05f, 1f);
