@@ -1,4 +1,5 @@
-// Stand-in for Unity Ads (UnityEngine.Advertisements): an ad network that always has an ad and reports how it ended.
+// Stand-in for Unity Ads (UnityEngine.Advertisements): an ad network whose ad plays for adLength seconds
+// of real time and reports how it ended; the next ad is ready loadTime seconds after that.
 using System;
 
 namespace UnityEngine.Advertisements {
@@ -10,17 +11,46 @@ namespace UnityEngine.Advertisements {
 	}
 
 	public static class Advertisement {
-		// Host: whether an ad is ready, and how the next ads end.
+		// Host: whether the network has ads at all, how the next ads end, and how long they take.
 		public static bool ready = true;
 		public static ShowResult result = ShowResult.Finished;
-		public static bool IsReady () { return ready; }
-		public static bool IsReady (string placementId) { return ready; }
+		public static float adLength = 5, loadTime = 20;
+		static AdPlayer player;
+
+		public static bool IsReady () { return ready && player == null; }
+		public static bool IsReady (string placementId) { return IsReady (); }
 		public static void Show () { Show (null, null); }
 		public static void Show (string placementId) { Show (placementId, null); }
 		public static void Show (string placementId, ShowOptions options) {
-			ShowResult r = ready ? result : ShowResult.Failed;
-			Console.WriteLine ("[Ad] " + (placementId ?? "default") + ": " + r);
-			if (options != null && options.resultCallback != null) options.resultCallback (r);
+			string name = placementId ?? "default";
+			if (!IsReady ()) {
+				Console.WriteLine ("[Ad] " + name + ": " + ShowResult.Failed);
+				if (options != null && options.resultCallback != null) options.resultCallback (ShowResult.Failed);
+				return;
+			}
+			Console.WriteLine ("[Ad] " + name + ": playing");
+			player = new GameObject ("Ad").AddComponent<AdPlayer> ();
+			player.placement = name;
+			player.options = options;
+			player.end = Time.unscaledTime + adLength;
+		}
+
+		class AdPlayer : MonoBehaviour {
+			public string placement;
+			public ShowOptions options;
+			public float end;
+			bool finished;
+
+			void Update () {
+				if (!finished && Time.unscaledTime >= end) {
+					finished = true;
+					end += loadTime;
+					Console.WriteLine ("[Ad] " + placement + ": " + result);
+					if (options != null && options.resultCallback != null) options.resultCallback (result);
+				} else if (finished && Time.unscaledTime >= end) {
+					Destroy (gameObject);
+				}
+			}
 		}
 	}
 }
