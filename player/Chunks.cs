@@ -131,11 +131,11 @@ public static class Chunks {
 		return 0;
 	}
 
-	static GameObject Block (string name, string tag, Transform parent, int x, int y, string sprite) {
+	// A cell of the ground folder; a snow block's sprite is the editor's marker, which DefaultBlock hides.
+	static GameObject Block (string name, string tag, Transform parent, int x, int y) {
 		var go = Build.Obj (name, parent, x, y);
 		go.tag = tag;
-		var art = sprite == null ? go : Build.Obj ("Marker", go.transform);
-		art.AddComponent<SpriteRenderer> ().sprite = Build.Sprite (sprite ?? name.ToLower () + " block");
+		go.AddComponent<SpriteRenderer> ().sprite = Build.Sprite (name.ToLower () + " block");
 		return go;
 	}
 
@@ -155,14 +155,14 @@ public static class Chunks {
 
 	static void Cell (char c, Transform ground, Transform other, Dictionary<string, Transform> groups, int x, int y) {
 		switch (c) {
-		case '#': Block ("Snow", "Ground_Snow", ground, x, y, "snow block marker").AddComponent<DefaultBlock> (); break;
-		case 'I': Block ("Ice", "Ground_Ice", ground, x, y, null); break;
-		case '-': Block ("Candy", "OneWayGround_Candy", ground, x, y, null); break;
-		case '~': Block ("ThinIce", "ThinOneWayGround_Ice", ground, x, y, null).AddComponent<ThinOneWayGround> (); break;
-		case 'X': Block ("Spikes", "Enemy", ground, x, y, null); break;
-		case 'B': Block ("IceWall", "Breakable", ground, x, y, null).AddComponent<Breakable> (); break;
+		case '#': Block ("Snow", "Ground_Snow", ground, x, y).AddComponent<DefaultBlock> (); break;
+		case 'I': Block ("Ice", "Ground_Ice", ground, x, y); break;
+		case '-': Block ("Candy", "OneWayGround_Candy", ground, x, y); break;
+		case '~': Block ("ThinIce", "ThinOneWayGround_Ice", ground, x, y).AddComponent<ThinOneWayGround> (); break;
+		case 'X': Block ("Spikes", "Enemy", ground, x, y); break;
+		case 'B': Block ("IceWall", "Breakable", ground, x, y).AddComponent<Breakable> (); break;
 		case 'T':
-			var spring = Block ("Trampoline", "Trampoline", ground, x, y, null);
+			var spring = Block ("Trampoline", "Trampoline", ground, x, y);
 			spring.AddComponent<Trampoline> ();
 			Clip (spring.AddComponent<Animation> (), "bounce");
 			break;

@@ -9,14 +9,14 @@ using UnityEngine.UI;
 // character select, tutorial, pause, the ending, pickup sounds and backgrounds.
 public static class GameScene {
 
-	// The toys' characters when no menu is loaded: name, double jump, wall break, coin magnet.
+	// The characters when no menu is loaded (the scene alone): name, double jump, wall break, coin magnet.
 	static readonly object[][] defaultToys = {
 		new object[] { "Teddy", false, false, false }, new object[] { "Robot", true, false, false },
 		new object[] { "Soldier", false, true, false }, new object[] { "Bunny", false, false, true } };
 
 	public static void Create () {
 		var root = Build.Obj ("Game");
-		Build.Obj ("SceneController", null).AddComponent<SceneController> ().root = root;
+		Build.Obj ("SceneController").AddComponent<SceneController> ().root = root;
 		Transform r = root.transform;
 
 		var dlog = Build.Obj ("DLog", r).AddComponent<DLog> ();
@@ -25,7 +25,13 @@ public static class GameScene {
 		var opGo = Build.Obj ("Op", r);
 		var op = opGo.AddComponent<Op> ();
 		op._gold = op._obstacle = op._normal = 1;
-		Play (opGo.AddComponent<Animator> (), Build.Anim ("difficulty", 60, Build.Event (60, "SetEndOfAnimationDifficultyRaw")));
+		// The difficulty climbs through the chunks' range (x 0..60) in a minute; the trigger "reset" restarts it.
+		var rise = Build.Anim ("difficulty", 60, Build.Event (60, "SetEndOfAnimationDifficultyRaw"));
+		rise.wrapMode = WrapMode.Loop;
+		rise.SetCurve ("", typeof (Op), "difficultyRaw", AnimationCurve.Linear (0, 0, 60, 0.06f));
+		var opAnimator = opGo.AddComponent<Animator> ();
+		Play (opAnimator, rise);
+		opAnimator.AddState ("reset", rise);
 		opGo.AddComponent<OpGizmos> ();
 
 		var camGo = Build.Obj ("Main Camera", r);
@@ -58,6 +64,7 @@ public static class GameScene {
 		var spawner = Build.Obj ("CharacterSpawner", r, 4, 1).AddComponent<CharacterSpawner> ();
 		spawner.startCameraPosition = new Vector3 (0, 2, -10);
 
+		// One character a toy of the kept menu, named and gifted as the toy's prefab.
 		var container = Build.Obj ("CharacterContainer", r);
 		if (ToyManager.instance != null)
 			foreach (Toy toy in ToyManager.instance.myToys) {
@@ -151,12 +158,12 @@ public static class GameScene {
 		c.vericalSpeedMultiplier = 0.36f;
 		c.touchSurfaceSize = new Vector2 (1.6f, 2.4f);
 		c.touchSurfaceOffset = new Vector2 (0, 0.5f);
-		var box2 = Build.Obj ("Container", go.transform);
-		c.containerAnimator = box2.AddComponent<Animator> ();
+		var visual = Build.Obj ("Container", go.transform);
+		c.containerAnimator = visual.AddComponent<Animator> ();
 		// Named after the character: the toy in the menu has the character's own name.
-		Art (box2.transform, name + " Body", name + " body");
-		if (doubleJump) c.doubleJumpFx = Art (go.transform, "DoubleJumpGlobe", "double jump globe");
-		if (wallBreak) c.wallBreakParticles = Particles (go.transform, "WallBreakParticles");
+		Art (visual.transform, name + " Body", name + " body");
+		if (c.doubleJump) c.doubleJumpFx = Art (go.transform, "DoubleJumpGlobe", "double jump globe");
+		if (c.wallBreak) c.wallBreakParticles = Particles (go.transform, "WallBreakParticles");
 		c.extraParticle = Particles (go.transform, "SnowTrail");
 		var sound = go.AddComponent<CharacterSoundHandler> ();
 		sound.jump = Build.Clip (name + " jump", 0.4f);
@@ -248,7 +255,7 @@ public static class GameScene {
 		var melodies = new object[2];
 		for (int m = 0; m < 2; m++) melodies [m] = Struct (typeof (PickupSoundHandler), "Melody", "tunes", Clips ("coin melody " + (m + 1) + " tune", 4));
 		Build.Set (p, "melodies", List (typeof (PickupSoundHandler), "Melody", melodies));
-		p.coinSource = Source (go, null);
+		p.coinSource = Source (go, Build.Clip ("coin melody", 0.3f));
 		p.largeCoinSource = Source (go, p.largeCoinSound);
 		p.presentSource = Source (go, p.presentSound);
 		p.cookieSource = Source (go, p.cookieSound);
@@ -256,8 +263,8 @@ public static class GameScene {
 		p.starSource = Source (go, p.starSound);
 	}
 
-	static BackgroundLock Background (Transform parent, string name, bool active = true) {
-		var go = Build.Obj (name, parent, active);
+	static BackgroundLock Background (Transform parent, string name) {
+		var go = Build.Obj (name, parent);
 		go.transform.localScale = new Vector3 (12, 6, 1);
 		go.AddComponent<SpriteRenderer> ().sprite = Build.Sprite (name.ToLower ());
 		var bg = go.AddComponent<BackgroundLock> ();

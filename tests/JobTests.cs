@@ -339,14 +339,16 @@ public class JobTests : IDisposable {
 		Assert.Equal (new[] { 3, 4 }, hearts);
 	}
 
-	// G6: a saved average of 0.6 with two toys starts at 0.6 * 0.85 - 0.05 = 0.46; the bursts then placed are those
+	// G6: a saved average of 0.6 with two toys starts at 0.6 * 0.85 - 0.05 = 0.46 and climbs; the bursts then placed are those
 	// of 30-100 (with mountains).
 	[Fact]
 	public void G6_DifficultyAndBackgrounds () {
 		PlayerPrefs.SetInt ("diffAvg2", 60);
 		Run ();
-		Assert.Equal (0.46f, Op.instance.difficulty, 4);
+		float start = Op.instance.difficulty;
+		Assert.InRange (start, 0.46f, 0.47f);
 		Host.Wait (6);
+		Assert.True (Op.instance.difficulty > start);
 		int mountains = 0;
 		foreach (GameObject go in Host.All (true)) if (go.name == "Mountains" && go.transform.position.x > 75) mountains++;
 		Assert.True (mountains > 1);

@@ -1,7 +1,8 @@
-// Stand-in for the Unity engine (UnityEngine): Animator, Animation, clips and their events (no curves: clips only
-// time their events, which reach the GameObject's scripts by name).
+// Stand-in for the Unity engine (UnityEngine): Animator, Animation, clips with their events, which reach the
+// GameObject's scripts by name, and linear curves on the scripts' float fields.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 
 namespace UnityEngine {
 	public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }
@@ -15,13 +16,49 @@ namespace UnityEngine {
 		public Object objectReferenceParameter;
 	}
 
+	public struct Keyframe {
+		public float time, value;
+		public Keyframe (float time, float value) { this.time = time; this.value = value; }
+	}
+
+	// Keys joined by straight lines; held flat before the first and after the last.
+	public class AnimationCurve {
+		public Keyframe[] keys;
+		public AnimationCurve (params Keyframe[] keys) { this.keys = keys; }
+		public static AnimationCurve Linear (float timeStart, float valueStart, float timeEnd, float valueEnd) {
+			return new AnimationCurve (new Keyframe (timeStart, valueStart), new Keyframe (timeEnd, valueEnd));
+		}
+		public float Evaluate (float time) {
+			if (time <= keys[0].time) return keys[0].value;
+			for (int i = 1; i < keys.Length; i++)
+				if (time <= keys[i].time) return keys[i - 1].value + (keys[i].value - keys[i - 1].value) * (time - keys[i - 1].time) / (keys[i].time - keys[i - 1].time);
+			return keys[keys.Length - 1].value;
+		}
+	}
+
 	public class AnimationClip : Object {
 		public float length;
 		public WrapMode wrapMode;
 		List<AnimationEvent> list = new List<AnimationEvent> ();
+		List<KeyValuePair<FieldInfo, AnimationCurve>> curves = new List<KeyValuePair<FieldInfo, AnimationCurve>> ();
 
 		public AnimationEvent[] events { get { return list.ToArray (); } set { list = new List<AnimationEvent> (value); } }
 		public void AddEvent (AnimationEvent evt) { list.Add (evt); }
+
+		// Only curves on a float field of a script on the animated object itself (relativePath "").
+		public void SetCurve (string relativePath, Type type, string propertyName, AnimationCurve curve) {
+			for (; type != null; type = type.BaseType) {
+				FieldInfo f = type.GetField (propertyName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+				if (f != null) { curves.Add (new KeyValuePair<FieldInfo, AnimationCurve> (f, curve)); return; }
+			}
+		}
+
+		internal void Sample (GameObject g, float time) {
+			foreach (var c in curves) {
+				Component target = g.GetComponent (c.Key.DeclaringType);
+				if (target != null) c.Key.SetValue (target, c.Value.Evaluate (time));
+			}
+		}
 	}
 
 	public struct AnimatorStateInfo {
@@ -50,6 +87,7 @@ namespace UnityEngine {
 			Array.Sort (evs, (a, b) => a.time.CompareTo (b.time));
 			float from = time;
 			time += dt;
+			c.Sample (g, loop ? time % c.length : time);
 			while (true) {
 				float to = loop ? Math.Min (time, c.length) : time;
 				foreach (var e in evs) {

@@ -88,6 +88,9 @@ namespace UnityEngine {
 			Resume (0);
 			foreach (var b in behaviours.ToArray ()) if (b.live) b.Tick ();
 			Each ("LateUpdate");
+			foreach (var b in behaviours.ToArray ())
+				if (b.live && b is Camera c)
+					try { c.Render (); } catch (TargetInvocationException e) { Report (e.InnerException); }
 			Resume (2);
 			var due = doomed.FindAll (d => d.Value <= Time.t);
 			doomed.RemoveAll (d => d.Value <= Time.t);
