@@ -125,10 +125,8 @@ public static class MenuScene {
 		menu.shelf = content;
 		shelf.animation = shelfScreen.AddComponent<Animation> ();
 		shelf.animation.playAutomatically = false;
-		var ratio = new AnimationEvent[5];
-		for (int i = 0; i < 5; i++) ratio [i] = Build.Event (i * 0.25f, "Ratio", i * 0.25f);
-		shelf.animation.clip = Build.Anim ("shelf scroll", 1, ratio);
-		shelfScreen.AddComponent<ShelfRatio> ();
+		shelf.animation.clip = Build.Anim ("shelf scroll", 1);
+		shelf.animation.clip.SetCurve ("", typeof (ShelfScreen), "ratio", AnimationCurve.Linear (0, 0, 1, 1));
 		var cards = new ToyUI[toys.Length];
 		for (int i = 0; i < toys.Length; i++)
 			cards [i] = Card (toyList [i], content.transform, -450 + 300 * (i % 4), 150 - 300 * (i / 4), workshop);
@@ -420,13 +418,6 @@ public class RepairCall : MonoBehaviour {
 
 	public void Repair () {
 		card.RepairToy (workshop);
-	}
-}
-
-// The shelf animation's curve on ShelfScreen.ratio (the stand-in's clips carry events only).
-public class ShelfRatio : MonoBehaviour {
-	public void Ratio (float value) {
-		GetComponent<ShelfScreen> ().ratio = value;
 	}
 }
 
