@@ -25,8 +25,9 @@ public static class GameScene {
 		var opGo = Build.Obj ("Op", r);
 		var op = opGo.AddComponent<Op> ();
 		op._gold = op._obstacle = op._normal = 1;
-		// The difficulty climbs through the chunks' range (x 0..60) in a minute; the trigger "reset" restarts it.
-		var rise = Build.Anim ("difficulty", 60, Build.Event (60, "SetEndOfAnimationDifficultyRaw"));
+		// The difficulty climbs through the chunks' range (x 0..60) in a minute, its end value noted just before the
+		// end (Op adds it each time its own timer passes the clip's length); the trigger "reset" restarts it.
+		var rise = Build.Anim ("difficulty", 60, Build.Event (59.5f, "SetEndOfAnimationDifficultyRaw"));
 		rise.wrapMode = WrapMode.Loop;
 		rise.SetCurve ("", typeof (Op), "difficultyRaw", AnimationCurve.Linear (0, 0, 60, 0.06f));
 		var opAnimator = opGo.AddComponent<Animator> ();

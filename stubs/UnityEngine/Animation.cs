@@ -87,9 +87,9 @@ namespace UnityEngine {
 			Array.Sort (evs, (a, b) => a.time.CompareTo (b.time));
 			float from = time;
 			time += dt;
-			c.Sample (g, loop ? time % c.length : time);
 			while (true) {
 				float to = loop ? Math.Min (time, c.length) : time;
+				c.Sample (g, to);
 				foreach (var e in evs) {
 					if ((fresh ? e.time < from : e.time <= from) || e.time > to) continue;
 					if (!Engine.Send (g, e.functionName, e))
