@@ -16,6 +16,7 @@ public class JobTests : IDisposable {
 
 	public void Dispose () {
 		Screen.Setup (1920, 1080, 96);
+		UnityEngine.Advertisements.Advertisement.ready = true;
 		Assert.Empty (Engine.exceptions);
 	}
 
@@ -218,6 +219,16 @@ public class JobTests : IDisposable {
 		Assert.Equal (1, Time.timeScale);
 		Assert.Equal (5, AppControl.GetCookies ());
 		Assert.Equal ("5", menu.cookies.text);
+		// While the next ad loads the pop-up's ad button is off; an ad lost after it opened shows "please wait".
+		AppControl.TakeCookies (5);
+		Click ("SkipButton Snowman");
+		Assert.Equal ("WatchAdButton is not interactable", Host.Click ("WatchAdButton"));
+		Host.Wait (20);
+		Click ("ExitPopUpButton");
+		Click ("SkipButton Snowman");
+		UnityEngine.Advertisements.Advertisement.ready = false;
+		Click ("WatchAdButton", 1);
+		Assert.True (Shown ("PleaseWaitContainer"));
 	}
 
 	// M10: the music button mutes the themes and the menu theme, the sound button the effects; the option click plays.
