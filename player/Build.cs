@@ -1,3 +1,6 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.Events;
@@ -52,12 +55,32 @@ public static class Build {
 		return button;
 	}
 
+	public static SpriteRenderer Art (Transform parent, string name, string sprite, bool active = true) {
+		var sr = Obj (name, parent, active).AddComponent<SpriteRenderer> ();
+		sr.sprite = Sprite (sprite);
+		return sr;
+	}
+
+	// A value of a class's private serialized struct or class, with the given field values (name, value, ...).
+	public static object Struct (Type owner, string name, params object[] fields) {
+		object s = Activator.CreateInstance (owner.GetNestedType (name, BindingFlags.NonPublic));
+		for (int i = 0; i < fields.Length; i += 2) s.GetType ().GetField ((string)fields [i]).SetValue (s, fields [i + 1]);
+		return s;
+	}
+
+	// A List of a class's private serialized type.
+	public static IList List (Type owner, string name, params object[] items) {
+		var list = (IList)Activator.CreateInstance (typeof (List<>).MakeGenericType (owner.GetNestedType (name, BindingFlags.NonPublic)));
+		foreach (object o in items) list.Add (o);
+		return list;
+	}
+
 	public static AnimationEvent Event (float time, string function, object argument = null) {
 		var e = new AnimationEvent { time = time, functionName = function };
 		if (argument is string) e.stringParameter = (string)argument;
 		else if (argument is int) e.intParameter = (int)argument;
 		else if (argument is float) e.floatParameter = (float)argument;
-		else e.objectReferenceParameter = argument as Object;
+		else e.objectReferenceParameter = argument as UnityEngine.Object;
 		return e;
 	}
 

@@ -1,7 +1,5 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -117,12 +115,6 @@ public static class GameScene {
 		return new List<Brimetro2D_Path> { Build.Obj (name, parent.transform, false).AddComponent<Brimetro2D_Path> () };
 	}
 
-	static SpriteRenderer Art (Transform parent, string name, string sprite) {
-		var sr = Build.Obj (name, parent).AddComponent<SpriteRenderer> ();
-		sr.sprite = Build.Sprite (sprite);
-		return sr;
-	}
-
 	static ParticleSystem Particles (Transform parent, string name) {
 		var ps = Build.Obj (name, parent).AddComponent<ParticleSystem> ();
 		ps.playOnAwake = false;
@@ -162,8 +154,8 @@ public static class GameScene {
 		var visual = Build.Obj ("Container", go.transform);
 		c.containerAnimator = visual.AddComponent<Animator> ();
 		// Named after the character: the toy in the menu has the character's own name.
-		Art (visual.transform, name + " Body", name + " body");
-		if (c.doubleJump) c.doubleJumpFx = Art (go.transform, "DoubleJumpGlobe", "double jump globe");
+		Build.Art (visual.transform, name + " Body", name + " body");
+		if (c.doubleJump) c.doubleJumpFx = Build.Art (go.transform, "DoubleJumpGlobe", "double jump globe");
 		if (c.wallBreak) c.wallBreakParticles = Particles (go.transform, "WallBreakParticles");
 		c.extraParticle = Particles (go.transform, "SnowTrail");
 		var sound = go.AddComponent<CharacterSoundHandler> ();
@@ -225,8 +217,8 @@ public static class GameScene {
 		for (int i = 0; i < menu.placeHolders.Length; i++) {
 			int slot = i;
 			var place = Build.Button ("PlaceHolder" + i, box.transform, () => menu.PlaceHolderPress (slot)).gameObject.AddComponent<CharacterSelectPlace> ();
-			place.empty = Art (place.transform, "Empty", "empty place");
-			place.highlight = Art (place.transform, "Highlight", "place highlight");
+			place.empty = Build.Art (place.transform, "Empty", "empty place");
+			place.highlight = Build.Art (place.transform, "Highlight", "place highlight");
 			menu.placeHolders [i] = place;
 		}
 		menu.playerNumberOdds = new List<float> { 1, 1, 1, 1 };
@@ -254,8 +246,8 @@ public static class GameScene {
 		p.cashbagSound = Build.Clip ("cash bag", 0.8f);
 		p.starSound = Build.Clip ("star", 0.8f);
 		var melodies = new object[2];
-		for (int m = 0; m < 2; m++) melodies [m] = Struct (typeof (PickupSoundHandler), "Melody", "tunes", Clips ("coin melody " + (m + 1) + " tune", 4));
-		Build.Set (p, "melodies", List (typeof (PickupSoundHandler), "Melody", melodies));
+		for (int m = 0; m < 2; m++) melodies [m] = Build.Struct (typeof (PickupSoundHandler), "Melody", "tunes", Clips ("coin melody " + (m + 1) + " tune", 4));
+		Build.Set (p, "melodies", Build.List (typeof (PickupSoundHandler), "Melody", melodies));
 		p.coinSource = Source (go, Build.Clip ("coin melody", 0.3f));
 		p.largeCoinSource = Source (go, p.largeCoinSound);
 		p.presentSource = Source (go, p.presentSound);
@@ -281,25 +273,12 @@ public static class GameScene {
 		spawner.copiedBackgrounds = Build.Obj ("CopiedBackgrounds", r).transform;
 		spawner.backgroundMutiplier = 24;
 		Type t = typeof (BackgroundSpawner);
-		Build.Set (spawner, "uniqueBackgrounds", List (t, "Background", Struct (t, "Background", "background", castle, "spawnTime", 5f)));
+		Build.Set (spawner, "uniqueBackgrounds", Build.List (t, "Background", Build.Struct (t, "Background", "background", castle, "spawnTime", 5f)));
 		Build.Set (spawner, "startBackgroundBursts", Burst (4, 0, 100, "Mountains", "Trees"));
-		Build.Set (spawner, "backgroundBursts", List (t, "BackgroundBurst", Burst (3, 0, 30, "Trees", "Houses"), Burst (2, 30, 100, "Mountains", "Houses", "Trees")));
+		Build.Set (spawner, "backgroundBursts", Build.List (t, "BackgroundBurst", Burst (3, 0, 30, "Trees", "Houses"), Burst (2, 30, 100, "Mountains", "Houses", "Trees")));
 	}
 
 	static object Burst (float time, float min, float max, params string[] names) {
-		return Struct (typeof (BackgroundSpawner), "BackgroundBurst", "backgrounds", new List<string> (names), "burstTime", time, "minimumDifficulty", min, "maximumDifficulty", max);
-	}
-
-	// A value of a class's private serialized struct, with the given field values (name, value, ...).
-	static object Struct (Type owner, string name, params object[] fields) {
-		object s = Activator.CreateInstance (owner.GetNestedType (name, BindingFlags.NonPublic));
-		for (int i = 0; i < fields.Length; i += 2) s.GetType ().GetField ((string)fields [i]).SetValue (s, fields [i + 1]);
-		return s;
-	}
-
-	static IList List (Type owner, string name, params object[] items) {
-		var list = (IList)Activator.CreateInstance (typeof (List<>).MakeGenericType (owner.GetNestedType (name, BindingFlags.NonPublic)));
-		foreach (object o in items) list.Add (o);
-		return list;
+		return Build.Struct (typeof (BackgroundSpawner), "BackgroundBurst", "backgrounds", new List<string> (names), "burstTime", time, "minimumDifficulty", min, "maximumDifficulty", max);
 	}
 }

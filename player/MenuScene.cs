@@ -1,7 +1,5 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -163,7 +161,7 @@ public static class MenuScene {
 		// The present, shown over the screens by GiftManager.OpenGift.
 		var gift = MakeGift (c);
 		gifts.thisGift = gift;
-		Build.Set (gifts, "myGifts", List (typeof (GiftManager), "GiftData",
+		Build.Set (gifts, "myGifts", Build.List (typeof (GiftManager), "GiftData",
 			GiftData (Gift.GiftType.coin, 150, null),
 			GiftData (Gift.GiftType.cookie, 5, null),
 			GiftData (Gift.GiftType.character, 0, "characterElf"),
@@ -172,8 +170,8 @@ public static class MenuScene {
 			GiftData (Gift.GiftType.coin, 300, null)));
 
 		var fly = Build.Obj ("FlyingCoins", c).AddComponent<FlyingCoins> ();
-		fly.coinImage = Art (fly.transform, "FlyingCoin", "coin");
-		fly.cookieImage = Art (fly.transform, "FlyingCookie", "cookie");
+		fly.coinImage = Build.Art (fly.transform, "FlyingCoin", "coin");
+		fly.cookieImage = Build.Art (fly.transform, "FlyingCookie", "cookie");
 
 		var pop = Build.Ui ("PopUp", c).AddComponent<PopUpManager> ();
 		pop.container = Build.Image ("PopUpContainer", pop.transform, "pop-up").gameObject;
@@ -208,12 +206,6 @@ public static class MenuScene {
 		return component;
 	}
 
-	static SpriteRenderer Art (Transform parent, string name, string sprite, bool active = true) {
-		var sr = Build.Obj (name, parent, active).AddComponent<SpriteRenderer> ();
-		sr.sprite = Build.Sprite (sprite);
-		return sr;
-	}
-
 	static void Sounds (Transform parent) {
 		var menuGo = Build.Obj ("MenuSounds", parent);
 		menuGo.AddComponent<AudioSource> ();
@@ -234,9 +226,9 @@ public static class MenuScene {
 		musicGo.AddComponent<AudioSource> ();
 		musicGo.AddComponent<AudioSource> ();
 		var music = musicGo.AddComponent<MusicHandler> ();
-		Build.Set (music, "themes", List (typeof (MusicHandler), "Theme",
-			new object[] { "intro", Build.Clip ("theme 1 intro", 8), "loop", Build.Clip ("theme 1 loop", 16) },
-			new object[] { "intro", Build.Clip ("theme 2 intro", 6), "loop", Build.Clip ("theme 2 loop", 12) }));
+		Build.Set (music, "themes", Build.List (typeof (MusicHandler), "Theme",
+			Build.Struct (typeof (MusicHandler), "Theme", "intro", Build.Clip ("theme 1 intro", 8), "loop", Build.Clip ("theme 1 loop", 16)),
+			Build.Struct (typeof (MusicHandler), "Theme", "intro", Build.Clip ("theme 2 intro", 6), "loop", Build.Clip ("theme 2 loop", 12))));
 
 		var optionGo = Build.Obj ("OptionSounds", parent);
 		optionGo.AddComponent<AudioSource> ();
@@ -255,7 +247,7 @@ public static class MenuScene {
 		c.coinMagnet = (bool)d [7];
 		var box = Build.Obj ("Container", prefab.transform);
 		c.containerAnimator = box.AddComponent<Animator> ();
-		Art (box.transform, "Body", d [0] + " body");
+		Build.Art (box.transform, "Body", d [0] + " body");
 		Engine.MakeAsset (prefab);
 
 		var toy = Build.Obj (name, parent).AddComponent<Toy> ();
@@ -286,8 +278,8 @@ public static class MenuScene {
 		ui.ownedPlate = Build.Image ("OwnedPlate", t, "owned plate");
 		ui.goldPlate = Build.Image ("GoldPlate", t, "gold plate");
 		ui.moneyPlate = Build.Image ("MoneyPlate", t, "money plate");
-		ui.lighting = Art (t, "Lighting", "card lighting");
-		ui.inverzLighting = Art (t, "InverseLighting", "card inverse lighting");
+		ui.lighting = Build.Art (t, "Lighting", "card lighting");
+		ui.inverzLighting = Build.Art (t, "InverseLighting", "card inverse lighting");
 		ui.nameLabel = Build.Text ("NameLabel", t);
 		ui.healthLabel = Build.Text ("HealthLabel", t);
 		ui.priceLabel = Build.Text ("PriceLabel", t);
@@ -376,12 +368,12 @@ public static class MenuScene {
 		gift.cookieObject = Build.Ui ("GiftCookies", go.transform, false);
 		gift.cookie = Build.Image ("Cookie", gift.cookieObject.transform, "cookie");
 		gift.cookieText = Build.Text ("CookieText", gift.cookieObject.transform);
-		gift.characterSprite = Art (go.transform, "GiftCharacter", "gift character", false);
+		gift.characterSprite = Build.Art (go.transform, "GiftCharacter", "gift character", false);
 		return gift;
 	}
 
-	static object[] GiftData (Gift.GiftType type, int amount, string toy) {
-		return new object[] { "giftType", type, "amount", amount, "toyToUnlock", toy, "characterSprite", toy == null ? null : Build.Sprite (toy) };
+	static object GiftData (Gift.GiftType type, int amount, string toy) {
+		return Build.Struct (typeof (GiftManager), "GiftData", "giftType", type, "amount", amount, "toyToUnlock", toy, "characterSprite", toy == null ? null : Build.Sprite (toy));
 	}
 
 	// The character select carousel: kept with the toys, shown while the game's character select is on.
@@ -397,17 +389,6 @@ public static class MenuScene {
 		select.getMore = Build.Image ("GetMore", strip.transform, "get more toys").gameObject;
 		Build.Button ("FromSelectToShelfButton", screen.transform, () => menu.FromSelectToShelf (shelfScreen));
 		keep.gameObject.AddComponent<CarouselSwitch> ().carousel = screen;
-	}
-
-	static IList List (Type owner, string type, params object[][] items) {
-		Type t = owner.GetNestedType (type, BindingFlags.NonPublic);
-		var list = (IList)Activator.CreateInstance (typeof (List<>).MakeGenericType (t));
-		foreach (object[] fields in items) {
-			object s = Activator.CreateInstance (t);
-			for (int i = 0; i < fields.Length; i += 2) t.GetField ((string)fields [i]).SetValue (s, fields [i + 1]);
-			list.Add (s);
-		}
-		return list;
 	}
 }
 
