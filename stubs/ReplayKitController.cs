@@ -7,9 +7,4 @@ public class ReplayKitController {
 	public bool isRecording;
 	public void StartRecording () { isRecording = true; }
 	public void StopRecording () { isRecording = false; }
-	// Host: the user cancels the recording from the system.
-	public static void Cancel () {
-		instance.isRecording = false;
-		if (onRecordCanceled != null) onRecordCanceled (instance, EventArgs.Empty);
-	}
 }

@@ -64,11 +64,6 @@ namespace UnityEngine {
 	public struct AnimatorStateInfo {
 		public int fullPathHash, shortNameHash, nameHash;
 		public float length, normalizedTime;
-
-		public bool IsName (string name) {
-			int h = Animator.StringToHash (name);
-			return h == fullPathHash || h == shortNameHash;
-		}
 	}
 
 	// One clip playing: sends the events whose time passes.
@@ -127,7 +122,6 @@ namespace UnityEngine {
 			parameters[name] = value;
 			if (value && state != name && states.ContainsKey (name)) Go (name);
 		}
-		public bool GetBool (string name) { return parameters.TryGetValue (name, out var v) && v is bool b && b; }
 		public void SetFloat (string name, float value) { parameters[name] = value; }
 		public void SetTrigger (string name) {
 			if (states.ContainsKey (name)) Go (name); else parameters[name] = true;

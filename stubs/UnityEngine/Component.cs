@@ -28,7 +28,6 @@ namespace UnityEngine {
 			get { return enabledField; }
 			set { if (enabledField != value) { enabledField = value; Sync (); } }
 		}
-		public bool isActiveAndEnabled { get { return live; } }
 
 		// Awake on first activation, then OnEnable/OnDisable as "active and enabled" changes.
 		internal void Sync () {

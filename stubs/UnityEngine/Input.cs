@@ -19,12 +19,9 @@ namespace UnityEngine {
 
 		public static Vector3 mousePosition { get; private set; }
 		public static Touch[] touches { get { return (Touch[])now.Clone (); } }
-		public static int touchCount { get { return now.Length; } }
-		public static Touch GetTouch (int index) { return now[index]; }
 		public static bool GetMouseButton (int button) { return button == 0 && held; }
 		public static bool GetMouseButtonDown (int button) { return button == 0 && held && !wasHeld; }
 		public static bool GetMouseButtonUp (int button) { return button == 0 && !held && wasHeld; }
-		public static bool GetKey (KeyCode key) { return keys.Contains (key); }
 		public static bool GetKeyDown (KeyCode key) { return keys.Contains (key) && !lastKeys.Contains (key); }
 
 		// Host side: what is held during the next frame (cleared after it).

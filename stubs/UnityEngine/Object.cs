@@ -13,7 +13,6 @@ namespace UnityEngine {
 		string objectName = "";
 
 		public virtual string name { get { return objectName; } set { objectName = value; } }
-		public int GetInstanceID () { return id; }
 		public override string ToString () { return name + " (" + GetType ().FullName + ")"; }
 		public override int GetHashCode () { return id; }
 		public override bool Equals (object other) { return other is Object o ? this == o : other == null && !this; }

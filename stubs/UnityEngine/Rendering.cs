@@ -7,7 +7,6 @@ namespace UnityEngine {
 	public class Renderer : Component {
 		public bool enabled = true;
 		public string sortingLayerName = "Default";
-		public int sortingOrder;
 	}
 
 	public class Sprite : Object {
@@ -84,25 +83,21 @@ namespace UnityEngine {
 
 	public class RenderTexture : Object {
 		public int width, height, depth;
-		// Host: the last Graphics.Blit into this texture.
-		public RenderTexture blitSource;
+		// Host: the material of the last Graphics.Blit into this texture.
 		public Material blitMaterial;
-		public int blitPass = -1, blitCount;
 		public RenderTexture (int width, int height, int depth) { this.width = width; this.height = height; this.depth = depth; }
 	}
 
 	public class Material : Object {
-		public string shaderName;
 		Dictionary<string, float> floats = new Dictionary<string, float> ();
-		public Material (string shaderName) { this.shaderName = shaderName; name = shaderName; }
+		public Material (string shaderName) { name = shaderName; }
 		public void SetFloat (string name, float value) { floats[name] = value; }
 		public float GetFloat (string name) { float v; return floats.TryGetValue (name, out v) ? v : 0; }
 	}
 
 	public static class Graphics {
 		public static void Blit (RenderTexture source, RenderTexture dest, Material mat = null, int pass = -1) {
-			if (dest == null) return;
-			dest.blitSource = source; dest.blitMaterial = mat; dest.blitPass = pass; dest.blitCount++;
+			if (dest != null) dest.blitMaterial = mat;
 		}
 	}
 }

@@ -11,7 +11,6 @@ namespace UnityEngine {
 		public static float fixedDeltaTime { get; set; } = 0.02f;
 		public static float unscaledDeltaTime { get; private set; }
 		public static float unscaledTime { get { return (float)ut; } }
-		public static float realtimeSinceStartup { get { return (float)ut; } }
 		public static float smoothDeltaTime { get; private set; }
 		public static float timeScale { get; set; } = 1f;
 		public static int frameCount { get; private set; }
