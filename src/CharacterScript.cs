@@ -845,8 +845,8 @@ public class CharacterScript : MonoBehaviour {
 	
 	Vector3 FindRespawnPosition() {
 		bool routeFound = false;
-		// The search starts 3 units ahead, steps from route to route, and accepts the first valid
-		// one more than 4 units ahead.
+		// The search starts 3 units ahead, steps from route to route (one unit on where none is
+		// found), and accepts the first valid one more than 4 units ahead.
 		Vector2 routeTmpPosition = cachedTransform.position + (Vector3.right * 3f);
 		while (!routeFound) {
 			Transform routeTransform = MapGenerator.instance.GetRouteTransform((Vector2)routeTmpPosition + Vector2.right, chunkIndexCache);
@@ -860,6 +860,7 @@ public class CharacterScript : MonoBehaviour {
 				routeTmpPosition = (Vector2)routeTransform.position;
 			} else {
 				Debug.LogWarning("Route is missing", gameObject);
+				routeTmpPosition += Vector2.right;
 			}
 		}
 		

@@ -154,6 +154,8 @@ public class ComplexChunk : Chunk {
         if(chunk != null) {
           startChunks.Add(chunk);
           chunk.complexChunkChild = true;
+          // A copied chunk holds its pieces switched off, and Init finds only active children.
+          chunk.gameObject.SetActive(true);
           chunk.Init(calledFromValidate, calledFromChunkCopy);
           chunk.gameObject.SetActive(false);
         } else {
@@ -166,6 +168,7 @@ public class ComplexChunk : Chunk {
           middleChunks.Add(chunk);
           // Middle pieces are deactivated after cloning below, so clones copy an active piece.
           chunk.complexChunkChild = true;
+          chunk.gameObject.SetActive(true);
           chunk.Init(calledFromValidate, calledFromChunkCopy);
         } else {
           Debug.LogError("This child is not a Chunk", child.gameObject);
@@ -176,6 +179,7 @@ public class ComplexChunk : Chunk {
         if(chunk != null) {
           endChunks.Add(chunk);
           chunk.complexChunkChild = true;
+          chunk.gameObject.SetActive(true);
           chunk.Init(calledFromValidate, calledFromChunkCopy);
           chunk.gameObject.SetActive(false);
         } else {
@@ -213,11 +217,12 @@ public class ComplexChunk : Chunk {
   int FindChunkIndex(Vector2 position) {
     int i = 0;
     // Walks pieces left to right until one's right edge passes the rounded x; past the last piece
-    // it logs, then indexing throws.
+    // it logs and gives the last piece.
     while((int)(actualChunks[i].cachedTransform.position.x + actualChunks[i].rightTop.x) <= Mathf.RoundToInt(position.x)) {
       i++;
       if(i >= actualChunks.Count) {
         Debug.LogError("something went wrong", gameObject);
+        return actualChunks.Count - 1;
       }
     }
     return i;
