@@ -297,9 +297,8 @@ public class CharacterScript : MonoBehaviour {
 						canJumpBeforeLandingCountdown = canJumpBeforeLandingTime;
 					}
 				}
-			} else {
-				// With no mouse button held, or while touches are present, this counts as a
-				// release in the air.
+			} else if(touches.Length == 0) {
+				// With no mouse button held and no touches, this counts as a release in the air.
 				if(!canJump) { jumpTouchReleased = true; }
 			}
 			
