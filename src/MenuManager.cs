@@ -54,9 +54,9 @@ public class MenuManager : MonoBehaviour {
 			instance = this;
 			DontDestroyOnLoad (this);
 		} else {
-			// This removes only this component, not its GameObject; the amounts below are still
-			// set on the duplicate.
-			DestroyImmediate (this);
+			// The duplicate menu goes with its canvas and camera; the kept one stays.
+			DestroyImmediate (gameObject);
+			return;
 		}
 		setAmounts(AppControl.GetCoins(),AppControl.GetCookies());
 	}
@@ -112,14 +112,12 @@ public class MenuManager : MonoBehaviour {
 
 	public void OnBackButton () {
 		if (cookieShop.activeInHierarchy) {
-			targetPanel = previousPanel.Pop ();
+			// ExitCookieShop pops the entry that EnterCookieShop pushed.
+			targetPanel = previousPanel.Peek ();
 			ExitCookieShop ();
 		} else {
 			prevPanel = activePanel;
 			if (activePanel.name == "CalendarScreen") {
-				// In the shop branch the back stack is popped here and again inside
-				// ExitCookieShop, so one press consumes two entries; the second pop only runs when
-				// the stack is still non-empty.
 				Application.Quit ();
 			} else if (activePanel.name == "ShelfScreen") {
 				ChangePanel (calendarScreen);
@@ -142,12 +140,12 @@ public class MenuManager : MonoBehaviour {
 	}
 	private IEnumerator AddCoinsCoroutine(int amount, float time, float deltaTime, float delay = 0)
 	{
+		int startGold = currentGold;
 		yield return new WaitForSeconds (delay);
 		// n is the number of visible steps; each step adds amount / n with integer division, so
 		// the remainder is lost until the final assignment. Example: amount 100, time 1, deltaTime
 		// 0.3 gives n 3, steps of 33 reaching 99, then the total is set to 100.
 		int n = Mathf.FloorToInt (time / deltaTime);
-		int startGold = currentGold;
 		if (n > 0) {
 			int deltaAmount = amount / n;	
 			for (int i = 0; i < n; i++) {
@@ -174,9 +172,9 @@ public class MenuManager : MonoBehaviour {
 	}
 	private IEnumerator AddCookiesCoroutine(int amount, float time, float deltaTime, float delay = 0)
 	{
+		int startCookies = currentCookies;
 		yield return new WaitForSeconds (delay);
 		int n = Mathf.FloorToInt (time / deltaTime);
-		int startCookies = currentCookies;
 		if (n > 0) {
 			int deltaAmount = amount / n;	
 			for (int i = 0; i < n; i++) {
