@@ -62,8 +62,7 @@ public class MusicHandler : MonoBehaviour {
 
    /// <summary>
    /// Picks a theme other than the last one. After 10 tries that land on the same index it steps to
-   /// the next one. With a single theme, index 0 stays equal to musicIndex, so the loop only ends
-   /// because musicIndex is never assigned.
+   /// the next one. A single theme is played again.
    /// </summary>
    public void PlayRandomMusicTheme () {
       int index;
@@ -74,7 +73,8 @@ public class MusicHandler : MonoBehaviour {
          if (iterations >= 10 && index == musicIndex) {
             index = (index + 1) % themes.Count;
          }
-      } while(index == musicIndex);
+      } while(index == musicIndex && themes.Count > 1);
+      musicIndex = index;
       sources [0].PlayOneShot (themes [index].intro);
       sources [1].clip = themes [index].loop;
       // The loop starts 0.05 s before the intro ends, so the two sources overlap slightly and
@@ -85,8 +85,8 @@ public class MusicHandler : MonoBehaviour {
       // Total play time is the intro plus loopAmount loops. For example, a 10 s intro and an 8 s
       // loop with 2.5 loops gives 10 + 20 = 30 s.
       float t = themes [index].intro.length + themes [index].loop.length * loopAmount;
-      // Bumping the id means only the newest coroutine restarts music after its silence; older
-      // ones still stop the sources.
+      // Bumping the id means only the newest coroutine fades, stops and restarts the music; older
+      // ones leave the sources alone.
       coroutineId++;
       StartCoroutine (WaitForFadingLoopTheme (t, themes [index].loop.length, coroutineId));
    }
@@ -97,15 +97,17 @@ public class MusicHandler : MonoBehaviour {
    private IEnumerator WaitForFadingLoopTheme(float time, float loopLength, int coroutineId) {
       float lastLoopTime = time - loopLength;
       yield return new WaitForSeconds (lastLoopTime);
+      if (this.coroutineId != coroutineId) yield break;
       isSilenceInterval = true;
       // Each step lowers the volume by fadeVolumeRatio / fadeVolumeTime and waits fadeVolumeRatio
       // seconds. With the defaults that is 0.1 per second, about 10 s to silence. lastLoopTime
       // grows by only one frame's delta per step, so the volume check is what ends the loop.
-      while( lastLoopTime < time && sources [1].volume > Mathf.Epsilon ) {
+      while( this.coroutineId == coroutineId && lastLoopTime < time && sources [1].volume > Mathf.Epsilon ) {
          lastLoopTime += Time.deltaTime;
          sources [1].volume -= fadeVolumeRatio / fadeVolumeTime;
          yield return new WaitForSeconds (fadeVolumeRatio);
       }
+      if (this.coroutineId != coroutineId) yield break;
       StopMusic ();
       yield return new WaitForSeconds (silenceLength);
       isSilenceInterval = false;
