@@ -157,11 +157,17 @@ public class FlyingCoins : MonoBehaviour
 		{
 			myAmount = maxAmount;
 		}
+		// Only one kind flies at a time, so a batch of the other kind is put away first.
+		if (!isCoin)
+		{
+			amount = 0;
+			foreach (var clone in cookieClones) clone.transform.gameObject.SetActive(false);
+		}
 		isCoin = true;
 		isMoving = true;
 		targetPos = myTargetPos;
-		// Keeping the larger count restarts items from a bigger batch still in flight, all towards
-		// the new target.
+		// Keeping the larger count restarts items from a bigger batch of coins still in flight, all
+		// towards the new target.
 		amount = Mathf.Max(amount, myAmount);
 		activeAmount = amount;
 		this.globalSpeed = globalSpeed;
@@ -187,6 +193,11 @@ public class FlyingCoins : MonoBehaviour
 		if (myAmount > maxAmount)
 		{
 			myAmount = maxAmount;
+		}
+		if (isCoin)
+		{
+			amount = 0;
+			foreach (var clone in coinClones) clone.transform.gameObject.SetActive(false);
 		}
 		isCoin = false;
 		isMoving = true;
@@ -214,9 +225,10 @@ public class FlyingCoins : MonoBehaviour
 			{
 				// Only items still waiting to leave are hidden; those already flying finish their
 				// path.
-				if (clone.time <= 0)
+				if (clone.time <= 0 && clone.transform.gameObject.activeSelf)
 				{
 					clone.transform.gameObject.SetActive(false);
+					activeAmount--;
 				}
 			}
 		}
@@ -224,9 +236,10 @@ public class FlyingCoins : MonoBehaviour
 		{
 			foreach (var clone in cookieClones)
 			{
-				if (clone.time <= 0)
+				if (clone.time <= 0 && clone.transform.gameObject.activeSelf)
 				{
 					clone.transform.gameObject.SetActive(false);
+					activeAmount--;
 				}
 			}
 		}

@@ -59,8 +59,8 @@ public class ShelfScreen : MonoBehaviour
 				{
 					index0Found = true;
 					// Rows of four: item 9 of 20 is in row 2 of rows 0 to 4, giving 1 - 2/4 = 0.5;
-					// the divisions are integer, so the partial last row is not counted.
-					destVerticalNormalizedPosition = 1f - Mathf.Floor(i / 4) / (Mathf.Ceil(sortedUis.Count / 4 - 1));
+					// a partial last row counts as a row, and a single row stays at the top.
+					destVerticalNormalizedPosition = 1f - Mathf.Floor(i / 4) / Mathf.Max(1f, Mathf.Ceil(sortedUis.Count / 4f) - 1);
 				}
 			}
 		}

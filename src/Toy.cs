@@ -81,9 +81,9 @@ public class Toy : MonoBehaviour
         if (isEnabled)
         {
 
-            // Still flagged as repairing with no time left means the repair finished while away,
-            // so health is restored before the saved flag is read back.
-            if (beingRepaired == 1 && AppControl.CharacterRepairRemainingTime(characterPrefab.name) <= 0)
+            // Saved as repairing with no time left means the repair finished while away, so health
+            // is restored before the saved flag is read back.
+            if (PlayerPrefs.GetInt(characterPrefab.name + "beingRepaired") == 1 && AppControl.CharacterRepairRemainingTime(characterPrefab.name) <= 0)
             {
                 SetHealth(characterPrefab.maxHealth);
             }

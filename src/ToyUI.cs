@@ -368,6 +368,7 @@ public class ToyUI : MonoBehaviour
 
         if (toy.beingRepaired == 1 && timerLabel)
         {
+            timerLabel.gameObject.SetActive(true);
             timerLabel.enabled = true;
             timerLabel.text = toy.currentRepairTime.ToString();
         }
