@@ -35,6 +35,8 @@ public class BackgroundSpawner : MonoBehaviour
 
     private bool startChunks = true;
 
+    System.EventHandler onStartButton, onRestartGame;
+
     #region Init
     void Awake()
     {
@@ -79,19 +81,25 @@ public class BackgroundSpawner : MonoBehaviour
 
         // Starting spawns each unique background once and switches bursts from the start burst to
         // difficulty-chosen ones.
-        CharacterSelectMenu.onStartButton += delegate (object sender, System.EventArgs e) {
+        CharacterSelectMenu.onStartButton += onStartButton = delegate (object sender, System.EventArgs e) {
             foreach (Background bgLock in uniqueBackgrounds)
                 StartCoroutine(SpawnDelayed(bgLock));
             startChunks = false;
         };
 
-        SceneController.onRestartGame += delegate (object sender, System.EventArgs e) {
+        SceneController.onRestartGame += onRestartGame = delegate (object sender, System.EventArgs e) {
             foreach (Background bgLock in uniqueBackgrounds)
             {
                 bgLock.background.used = false;
                 bgLock.background.gameObject.SetActive(false);
             }
         };
+    }
+
+    void OnDestroy()
+    {
+        CharacterSelectMenu.onStartButton -= onStartButton;
+        SceneController.onRestartGame -= onRestartGame;
     }
     #endregion
 

@@ -15,6 +15,8 @@ public class CartoonyEndingDie : MonoBehaviour
 
     Transform cachedTransform;
 
+    System.EventHandler onGoToGameOver;
+
     void Awake()
     {
         instance = this;
@@ -37,9 +39,15 @@ public class CartoonyEndingDie : MonoBehaviour
         // The parent camera stays hidden until AnimStart and is hidden again on game over.
         cameraTransform.gameObject.SetActive(false);
 
-        SceneController.onGoToGameOver += delegate (object sender, System.EventArgs e) {
+        SceneController.onGoToGameOver += onGoToGameOver = delegate (object sender, System.EventArgs e) {
             cameraTransform.gameObject.SetActive(false);
         };
+    }
+
+    // The events are static, so a destroyed object takes its handler off them.
+    void OnDestroy()
+    {
+        SceneController.onGoToGameOver -= onGoToGameOver;
     }
 
     public void AnimStart(Vector2 position)

@@ -29,6 +29,8 @@ public class CharacterSelectMenu : MonoBehaviour
 
     public bool active { get { return activeSelect || activeTutorial; } }
 
+    System.EventHandler onRestartGame, backToGame;
+
     void Awake()
     {
         instance = this;
@@ -88,7 +90,7 @@ public class CharacterSelectMenu : MonoBehaviour
         // Restarts do not go through Start again, so the player count, speed and select state are
         // rebuilt here. Without a ToyManager the characters are random and the selection UI is
         // hidden.
-        SceneController.onRestartGame += (sender, e) => 
+        SceneController.onRestartGame += onRestartGame = (sender, e) => 
         {
             int x = GetCharacterAmount();
             SetGameSpeed(x);
@@ -101,10 +103,16 @@ public class CharacterSelectMenu : MonoBehaviour
 
         };
 
-        SelectManager.backToGame += (sender, e) => 
+        SelectManager.backToGame += backToGame = (sender, e) => 
         {
             containerAnimator.SetBool("selectEnabled", true);
         };
+    }
+
+    void OnDestroy()
+    {
+        SceneController.onRestartGame -= onRestartGame;
+        SelectManager.backToGame -= backToGame;
     }
 
     void Update()

@@ -92,6 +92,8 @@ public class Op : MonoBehaviour {
     public float maxDifficulty = 100;
     public float fastDebugSpeed = 30;
 
+    System.EventHandler onRestartGame, onStartButton;
+
     void Awake () {
         instance = this;
         difficultyRaw = 0;
@@ -119,13 +121,13 @@ public class Op : MonoBehaviour {
 
         Screen.sleepTimeout = SleepTimeout.NeverSleep;
         Screen.fullScreen = true;
-        SceneController.onRestartGame += (object sender, System.EventArgs e) => {
+        SceneController.onRestartGame += onRestartGame = (object sender, System.EventArgs e) => {
             Screen.sleepTimeout = SleepTimeout.NeverSleep;
             Screen.fullScreen = true;
             waitingForStartButton = true;
         };
 
-        CharacterSelectMenu.onStartButton += (object sender, System.EventArgs e) => {
+        CharacterSelectMenu.onStartButton += onStartButton = (object sender, System.EventArgs e) => {
             animationTimer = 0;
             animator.SetTrigger ("reset");
             float avg = (float)PlayerPrefs.GetInt ("diffAvg2", 0) / 100f;
@@ -136,6 +138,11 @@ public class Op : MonoBehaviour {
             waitingForStartButton = false;
             Debug.Log ("startDifficulty " + difficultyOffset + " averageDifficulty " + avg);
         };
+    }
+
+    void OnDestroy () {
+        SceneController.onRestartGame -= onRestartGame;
+        CharacterSelectMenu.onStartButton -= onStartButton;
     }
 
     void OnEnable () {

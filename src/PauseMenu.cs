@@ -16,6 +16,7 @@ public class PauseMenu : MonoBehaviour {
    private bool wasMusicMuted;
    private bool replaykitRecordStartedBtn;
    private bool replaykitRecordStarted;
+   private EventHandler onRecordCanceled;
 
    void Awake () {
       instance = this;
@@ -39,9 +40,13 @@ public class PauseMenu : MonoBehaviour {
    }
 
    void Start () {
-      ReplayKitController.onRecordCanceled += (object sender, System.EventArgs e) => {
+      ReplayKitController.onRecordCanceled += onRecordCanceled = (object sender, System.EventArgs e) => {
          ReplaykitStop (true);
       };
+   }
+
+   void OnDestroy () {
+      ReplayKitController.onRecordCanceled -= onRecordCanceled;
    }
    
    private void OnApplicationFocus (bool focusStatus) {

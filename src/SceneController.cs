@@ -7,13 +7,18 @@ public class SceneController : MonoBehaviour {
 	public static event System.EventHandler onRestartGame = delegate { };
 	public static event System.EventHandler onGoToGameOver = delegate { };
 	public GameObject root;
+	System.EventHandler onStartButton;
 
 	void Awake () {
 		instance = this;
 		// A run starts at the character select's start button, and its music with it.
-		CharacterSelectMenu.onStartButton += (sender, e) => {
+		CharacterSelectMenu.onStartButton += onStartButton = (sender, e) => {
 			if (MusicHandler.instance != null) MusicHandler.instance.PlayRandomMusicTheme ();
 		};
+	}
+
+	void OnDestroy () {
+		CharacterSelectMenu.onStartButton -= onStartButton;
 	}
 
 	public void GoToGame () {
