@@ -27,7 +27,7 @@ public class AdaptivePerformanceSetting : MonoBehaviour {
     IEnumerator SetQualityWithDelay(float delay) {
         yield return new WaitForSeconds(delay);
         // Uses one frame's delta, so a single slow or fast frame decides the level; e.g. 0.02 s
-        // gives 50 fps, level 1.
+        // gives 50 fps, level 3.
         float fps = 1 / Time.deltaTime;
         int targetLevel = 0;
         if (fps > 60) {
@@ -38,7 +38,7 @@ public class AdaptivePerformanceSetting : MonoBehaviour {
             targetLevel = 4;
             Application.targetFrameRate = 30;
         }
-        else if (fps > 50) {
+        else if (fps > 45) {
             targetLevel = 3;
             Application.targetFrameRate = 30;
         }
