@@ -27,7 +27,7 @@ public class AdsBackground : MonoBehaviour {
     public void Show() {
         if (!active) {
             active = true;
-            StartCoroutine(ShowLoop());
+            StartCoroutine("ShowLoop");
         }
     }
 
@@ -35,9 +35,8 @@ public class AdsBackground : MonoBehaviour {
         active = false;
         text.enabled = false;
         image.enabled = false;
-        // A freshly created enumerator is passed here; clearing active is what keeps a running
-        // fade from pausing time.
-        StopCoroutine(ShowLoop());
+        // Stops a fade still running, so a later Show starts a single new one.
+        StopCoroutine("ShowLoop");
         Time.timeScale = 1f;
     }
 

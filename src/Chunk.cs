@@ -275,10 +275,10 @@ public class Chunk : MonoBehaviour
 		} else {
 			Transform[] tList = otherTransform.GetComponentsInChildren<Transform>();
 			List<Transform> tSortedList = new List<Transform>(tList);
-			// Sorting by y and then by x groups objects in the same spot next to each other for
-			// the duplicate check below, whatever their y order ends up being.
+			// Sorting by x, and by y within a column, puts objects in the same spot next to each
+			// other for the duplicate check below.
 			tSortedList.Sort((t1, t2) => t1.position.y.CompareTo(t2.position.y));
-			tSortedList.Sort((t1, t2) => t1.position.x.CompareTo(t2.position.x));
+			tSortedList.Sort((t1, t2) => t1.position.x != t2.position.x ? t1.position.x.CompareTo(t2.position.x) : t1.position.y.CompareTo(t2.position.y));
 			
 			for (int i = 0; i < tSortedList.Count; i++) {
 				Transform t = tSortedList[i];
@@ -401,10 +401,11 @@ public class Chunk : MonoBehaviour
 						rand.Init (calledFromChunkCopy);
 						allRandomItems.Add(rand);
 
-						// GetComponentsInChildren also returns the component on t itself, so the
-						// RandomItems on t is added and initialised twice.
+						// GetComponentsInChildren also returns the component on t itself, which is
+						// already added above.
 						RandomItems[] r = t.GetComponentsInChildren<RandomItems>();
 						foreach (RandomItems randInChildren in r) {
+							if (randInChildren == rand) continue;
 							randInChildren.Init (calledFromChunkCopy);
 							allRandomItems.Add(randInChildren);
 						}
@@ -414,9 +415,10 @@ public class Chunk : MonoBehaviour
 							it.Init();
 							itemList.Add(it);
 						}
-						// As above, the Item on t itself is found again here and added twice.
+						// As above, the Item on t itself is found again here and skipped.
 						Item[] itemsInChildren = t.GetComponentsInChildren<Item>();
 						foreach (Item item in itemsInChildren) {
+							if (item == it) continue;
 							item.Init();
 							itemList.Add(item);
 						}

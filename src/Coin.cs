@@ -112,8 +112,8 @@ public class Coin : Item {
     if(initCalled) {
       if(coinmagnetActive && enabled) {
         // Extrapolates between physics steps: the last fixed-step position plus the per-step move
-        // scaled by time since that step, so the flight looks smooth at any frame rate.
-        cachedTransform.position = fixedUpdatePosition + diffPosition * (Time.time - Time.fixedTime);
+        // scaled by the part of a step since then, so the flight looks smooth at any frame rate.
+        cachedTransform.position = fixedUpdatePosition + diffPosition * ((Time.time - Time.fixedTime) / Time.fixedDeltaTime);
         cachedTransform.localScale = startLocalScale * coinMagnetScale;
         // Shrinks by half per second while flying, clamped at half the starting scale.
         coinMagnetScale -= 0.5f * Time.deltaTime;

@@ -734,12 +734,12 @@ public class MapGenerator : MonoBehaviour
 		else
 		{
 			// Filler amount falls linearly from maximumAmount at minimumDifficulty to
-			// minimumAmount at maximumDifficulty. Example: min 0.1, max 0.7, amounts 0..5,
-			// difficulty 0.4 gives s=0.5 and floor(1 + 0.5*5) = 3. The 0.001 keeps s=0 from
+			// minimumAmount + 1 at maximumDifficulty. Example: min 0.1, max 0.7, amounts 0..5,
+			// difficulty 0.4 gives s=0.5 and floor(0 + 1 + 0.5*5) = 3. The 0.001 keeps s=0 from
 			// reaching maximumAmount+1.
 			float s = (difficulty - this.minimumDifficulty) / (this.maximumDifficulty - this.minimumDifficulty);
 
-			int amount = Mathf.FloorToInt ((1 + (1 - s) * (this.maximumAmount - this.minimumAmount - 0.001f)));
+			int amount = Mathf.FloorToInt ((this.minimumAmount + 1 + (1 - s) * (this.maximumAmount - this.minimumAmount - 0.001f)));
 			if (amount > 0)
 			{
 				SpawnFillerChunk (amount, nextChunk);
@@ -801,10 +801,9 @@ public class MapGenerator : MonoBehaviour
 				);
 				#endregion
 
-				// Random.Range with int bounds excludes the upper bound, so the widest fitting
-				// chunk at index last is never picked, and last = 0 always gives index 0. If
-				// nothing fits, last is -1 and the call still returns 0.
-				Chunk chunk = this.pooledFillerChunks [UnityEngine.Random.Range (0, last)];
+				// Random.Range with int bounds excludes the upper bound, so last + 1 lets the widest
+				// fitting chunk be picked. If nothing fits, last is -1 and the call returns 0.
+				Chunk chunk = this.pooledFillerChunks [UnityEngine.Random.Range (0, last + 1)];
 				this.pooledFillerChunks.Remove (chunk);
 
 				// Amount is measured in chunk width units; a chunk wider than the remainder drives

@@ -151,7 +151,7 @@ public class Op : MonoBehaviour {
     }
 
     void Update () {
-        fps = 1 / Time.deltaTime;
+        fps = 1 / Time.unscaledDeltaTime;
         // An exponential moving average that weights the new frame by 1/30, which smooths out
         // spikes.
         stableFps = (stableFps * 29 + fps) / 30;

@@ -27,10 +27,10 @@ public class RandomSelect : RandomItems {
          }
          children.Add (child);
          itemMinIndex.Add (child, itemIndex);
-         // GetComponentsInChildren includes the child's own Item, so an Item on the child itself
-         // is added twice.
+         // GetComponentsInChildren includes the child's own Item, which is added after them.
          Item[] its = child.GetComponentsInChildren<Item> ();
          foreach (Item i in its) {
+            if (i.transform == child) continue;
             i.Init ();
             itemList.Add (i);
             itemIndex++;
