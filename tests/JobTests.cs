@@ -61,7 +61,7 @@ public class JobTests : IDisposable {
 		Assert.True (done ());
 	}
 
-	// A toy with hearts missing: Toy.Awake heals an owned toy whose repair end has passed, so the saved end lies ahead.
+	// A toy with hearts missing: Toy.Awake heals a toy under repair whose end has passed, so the saved end lies ahead.
 	static void Hurt (string toy, int health) {
 		AppControl.BuyCharacter (toy, health);
 		AppControl.SetExpirationTime (toy, 60, true);
@@ -87,6 +87,14 @@ public class JobTests : IDisposable {
 		Host.Wait (2);
 		Assert.Equal (4, PlayerPrefs.GetInt ("QualityLevel"));
 		Assert.Equal (720, Screen.width);
+		// The menu scene loaded again leaves one menu; a first launch measured at 48 fps gets level 3.
+		Engine.LoadScene (1);
+		Assert.Single (Engine.Roots.FindAll (root => root.name == "MenuCanvas"));
+		Assert.Empty (Engine.exceptions);
+		PlayerPrefs.DeleteAll ();
+		Host.Start ();
+		for (int i = 0; i < 160; i++) Engine.Frame (1 / 48f);
+		Assert.Equal (3, PlayerPrefs.GetInt ("QualityLevel"));
 	}
 
 	// M2: the bar shows the saved gold and cookies; shelf and back (shelf → calendar), return (last panel); a 4:3
@@ -123,6 +131,22 @@ public class JobTests : IDisposable {
 		Assert.Equal ("ShelfScreen", menu.activePanel.name);
 		Assert.False (Shown ("Gift"));
 		Assert.Equal (1, PlayerPrefs.GetInt ("giftIndex"));
+		// A cookie batch sent while coins fly puts the coins away and flies only its own amount.
+		FlyingCoins fly = FlyingCoins.instance;
+		fly.MoveCoins (Vector2.zero, Vector2.one, 50, Vector2.one);
+		Host.Wait (0.1f);
+		fly.MoveCookies (Vector2.zero, Vector2.one, 10, Vector2.one);
+		int coins = 0, cookies = 0;
+		foreach (SpriteRenderer item in fly.GetComponentsInChildren<SpriteRenderer> ())
+			if (item.sprite == fly.coinImage.sprite) coins++; else if (item.sprite == fly.cookieImage.sprite) cookies++;
+		Assert.Equal (new[] { 0, 10 }, new[] { coins, cookies });
+		// Tapped on before the bar counts up, the gift still ends the bar at the saved total.
+		PlayerPrefs.DeleteAll ();
+		menu = Calendar ();
+		Click ("CalendarButton");
+		Click ("PresentButton", 2.5f);
+		Click ("PresentButton", 7);
+		Assert.Equal ("150", menu.gold.text);
 	}
 
 	// M4: the shelf scrolls to the row of the first locked toy (the Soldier's, the last row: 0); buying the Soldier
@@ -138,6 +162,13 @@ public class JobTests : IDisposable {
 		Assert.Equal ("50", menu.gold.text);
 		Assert.True (AppControl.CharacterIsBuyed ("characterSoldier"));
 		Assert.True (Shown ("InactiveGoldButton Horse") && !Shown ("GoldButton Soldier"));
+		// A shelf of six cards (the Horse locked in its second row) scrolls to that row too.
+		ToyUI[] six = new ToyUI[6];
+		Array.Copy (ToyUIManager.instance.myUIs, six, 6);
+		ToyUIManager.instance.myUIs = six;
+		Click ("BackButton");
+		Click ("ShelfButton", 2);
+		Assert.Equal (0, Host.Find ("ShelfScreen").GetComponent<ScrollRect> ().verticalNormalizedPosition);
 	}
 
 	// M5: the cookie shop grows in with the store's price and the pack's amount; the back button closes it.
@@ -151,6 +182,13 @@ public class JobTests : IDisposable {
 		Click ("BackButton", 2);
 		Assert.False (menu.cookieShop.activeSelf);
 		Assert.Equal ("CalendarScreen", menu.activePanel.name);
+		// Closed by the back button, the shop takes only its own entry off the back stack.
+		Click ("ShelfButton");
+		Click ("WorkshopButton");
+		Click ("CookieShopButton", 1);
+		Click ("BackButton", 2);
+		Click ("ReturnButton");
+		Assert.Equal ("ShelfScreen", menu.activePanel.name);
 	}
 
 	// M6: a toy's money button: the store refuses an unpaid purchase; once paid the toy is owned and its card redrawn.
@@ -187,7 +225,9 @@ public class JobTests : IDisposable {
 	[Fact]
 	public void M8_RepairInTheWorkshop () {
 		Hurt ("characterSnowman", 1);
+		AppControl.BuyCharacter ("characterPenguin", 2);
 		CharacterSelect ();
+		Assert.Equal (2, AppControl.GetCharacterHealth ("characterPenguin"));
 		Click ("RepairButton Snowman");
 		Assert.Equal ("WorkshopScreen", MenuManager.instance.activePanel.name);
 		Host.Wait (20.5f);
@@ -387,6 +427,13 @@ public class JobTests : IDisposable {
 		Click ("ResumeButton");
 		Click ("StopRecordButton");
 		Assert.True (PauseMenu.instance.paused && !Shown ("StopRecordButton"));
+		// Resumed while the theme fades out, the music starts a theme that plays on.
+		Click ("ResumeButton");
+		AudioSource loop = Host.Find ("Music").GetComponents<AudioSource> () [1];
+		Until (() => loop.volume < 1, 40);
+		Click ("PauseButton");
+		Click ("ResumeButton", 12);
+		Assert.True (loop.isPlaying);
 	}
 
 	// G8: toys with one heart left: the first hit ends the run: the ending plays, the run's coins are saved, the

@@ -253,6 +253,17 @@ public class ChunkRules : Rules {
 		Assert.Null (cells [3, 1]);
 		Assert.Null (cells [0, 1]);
 	}
+
+	// A copy of the complex chunk (its pool doubled) sets up its switched-off pieces too, with their routes.
+	[Fact]
+	public void CopiedComplexChunkSetsUpItsPieces () {
+		MapGenerator map = Map ();
+		map.DuplicateChunks ();
+		ComplexChunk copy = System.Array.Find (map.normalFolder.GetComponentsInChildren<ComplexChunk> (true), c => c.name.EndsWith ("(Clone)"));
+		copy.gameObject.SetActive (true);
+		copy.Restore ();
+		Near (copy.transform.position + new Vector3 (3, 1), copy.GetRoutePosition (copy.transform.position + Vector3.right * 3).position);
+	}
 }
 
 public class CharacterRules : Rules {
@@ -283,6 +294,27 @@ public class CharacterRules : Rules {
 		Host.Wait (0.5f);
 		Press (KeyCode.R);
 		Assert.False (DoubleJumped (toys [0]));
+	}
+
+	// A finger held on the toy after its ground jump does not double jump; lifted and put down again, it does.
+	[Fact]
+	public void HeldTouchDoublesOnlyAfterRelease () {
+		CharacterScript toy = Run (Flat (), "Robot") [0];
+		Host.Wait (0.2f);
+		Vector2 point = (Vector2)Host.ScreenPoint (toy.gameObject);
+		Input.SetTouches (new Touch { fingerId = 0, position = point, phase = TouchPhase.Began });
+		Engine.Frame (Host.FrameTime);
+		Assert.True (toy.jumped);
+		for (int i = 0; i < 30; i++) {
+			Input.SetTouches (new Touch { fingerId = 0, position = (Vector2)Host.ScreenPoint (toy.gameObject), phase = TouchPhase.Stationary });
+			Engine.Frame (Host.FrameTime);
+		}
+		Assert.False (DoubleJumped (toy));
+		Input.SetTouches (new Touch { fingerId = 0, position = point, phase = TouchPhase.Ended });
+		Engine.Frame (Host.FrameTime);
+		Input.SetTouches (new Touch { fingerId = 0, position = (Vector2)Host.ScreenPoint (toy.gameObject), phase = TouchPhase.Began });
+		Engine.Frame (Host.FrameTime);
+		Assert.True (DoubleJumped (toy));
 	}
 
 	// A press in the air that cannot jump is kept for 0.25 s: landing within it jumps again, later it is forgotten.
