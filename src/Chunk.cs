@@ -277,7 +277,6 @@ public class Chunk : MonoBehaviour
 			List<Transform> tSortedList = new List<Transform>(tList);
 			// Sorting by x, and by y within a column, puts objects in the same spot next to each
 			// other for the duplicate check below.
-			tSortedList.Sort((t1, t2) => t1.position.y.CompareTo(t2.position.y));
 			tSortedList.Sort((t1, t2) => t1.position.x != t2.position.x ? t1.position.x.CompareTo(t2.position.x) : t1.position.y.CompareTo(t2.position.y));
 			
 			for (int i = 0; i < tSortedList.Count; i++) {
