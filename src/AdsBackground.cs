@@ -53,10 +53,10 @@ public class AdsBackground : MonoBehaviour {
             int n = 20;
             for (int i = 0; i < n; i++) {
                 var col = text.color;
-                col.a = (float)i / (float)n * textStartAlpha;
+                col.a = (float)i / n * textStartAlpha;
                 text.color = col;
                 col = image.color;
-                col.a = (float)i / (float)n * imageStartAlpha;
+                col.a = (float)i / n * imageStartAlpha;
                 image.color = col;
                 yield return new WaitForFixedUpdate();
             }

@@ -208,7 +208,7 @@ public class CharacterScript : MonoBehaviour {
 				cachedTransform.position = tmpVector3;
 				
 				prevPosition = cachedTransform.position;
-				tmpVector3 = (Vector3)nextPosition;
+				tmpVector3 = nextPosition;
 				tmpVector3.y = reSpawnPosition.y;
 				nextPosition = tmpVector3;
 				
@@ -546,7 +546,7 @@ public class CharacterScript : MonoBehaviour {
 		
 		do {
 			// groundCheckDistance is the collider's bottom relative to the pivot.
-			Vector2 origo = nextPosition + Vector2.up * groundCheckDistance + Vector2.right * (float)tmpIntPosition * boxCollider.size.x / 2f;
+			Vector2 origo = nextPosition + Vector2.up * groundCheckDistance + Vector2.right * tmpIntPosition * boxCollider.size.x / 2f;
 
 			GameObject tmpObject = MapGenerator.instance.GetObject(origo, chunkIndexCache);
 			if(tmpObject != null) {
@@ -755,7 +755,7 @@ public class CharacterScript : MonoBehaviour {
 		
 		do {
 			// The sensors sit at the collider top, right edge then centre.
-			Vector2 origo = nextPosition + Vector2.up * (groundCheckDistance + boxCollider.size.y) + Vector2.right * (float)tmpSensorIterator * boxCollider.size.x / 2f;
+			Vector2 origo = nextPosition + Vector2.up * (groundCheckDistance + boxCollider.size.y) + Vector2.right * tmpSensorIterator * boxCollider.size.x / 2f;
 			GameObject tmpObject = MapGenerator.instance.GetObject(origo, chunkIndexCache);
 			if(tmpObject != null) {
 				if(tmpObject.tag == "Enemy") {
@@ -848,7 +848,7 @@ public class CharacterScript : MonoBehaviour {
 		// found), and accepts the first valid one more than 4 units ahead.
 		Vector2 routeTmpPosition = cachedTransform.position + (Vector3.right * 3f);
 		while (!routeFound) {
-			Transform routeTransform = MapGenerator.instance.GetRouteTransform((Vector2)routeTmpPosition + Vector2.right, chunkIndexCache);
+			Transform routeTransform = MapGenerator.instance.GetRouteTransform(routeTmpPosition + Vector2.right, chunkIndexCache);
 			if(routeTransform != null) {
 				if(routeTmpPosition.x > cachedTransform.position.x + 4f && MapGenerator.instance.IsValidRoute(routeTransform, chunkIndexCache)) {
 					routeFound = true;
@@ -856,7 +856,7 @@ public class CharacterScript : MonoBehaviour {
 					route.temporaryDisabled = true;
 					reSpawnRoute = route;
 				}
-				routeTmpPosition = (Vector2)routeTransform.position;
+				routeTmpPosition = routeTransform.position;
 			} else {
 				Debug.LogWarning("Route is missing", gameObject);
 				routeTmpPosition += Vector2.right;
@@ -864,7 +864,7 @@ public class CharacterScript : MonoBehaviour {
 		}
 		
 		// The route after the respawn point is also disabled until the respawn completes.
-		Transform routeTransform2 = MapGenerator.instance.GetRouteTransform((Vector2)routeTmpPosition + Vector2.right, chunkIndexCache);
+		Transform routeTransform2 = MapGenerator.instance.GetRouteTransform(routeTmpPosition + Vector2.right, chunkIndexCache);
 		if(routeTransform2 != null) {
 			Route route2 = routeTransform2.GetComponent<Route>();
 			route2.temporaryDisabled = true;

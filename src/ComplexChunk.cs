@@ -200,7 +200,7 @@ public class ComplexChunk : Chunk {
       for(int i = 0 ; i < middleChunksCount ; i++) {
         // Clones each middle piece so there are at least maximumMiddleAmount in total, e.g. 5
         // needed from 2 pieces gives ceil(2.5)=3 copies each.
-        for(int j = 1 ; j < Mathf.CeilToInt((float)maximumMiddleAmount / (float)middleChunksCount) ; j++) {
+        for(int j = 1 ; j < Mathf.CeilToInt((float)maximumMiddleAmount / middleChunksCount) ; j++) {
           Chunk newChunk = Instantiate(middleChunks[i]);
           newChunk.Init(false, false);
           newChunk.transform.parent = middleFolder;

@@ -76,7 +76,7 @@ public class Gift : MonoBehaviour {
 			Vector3 endPos = MenuManager.instance.gold.transform.position;
 
 			FlyingCoins.instance.MoveCoins((Vector2)transform.position + Vector2.up * 4f,//position from
-										   (Vector2)endPos,
+										   endPos,
 										   resourceAmount,//resources amount
 										   new Vector2 (7f, 3f),//next resource spawn delay
 					                    	1f);//resource angular velocity
@@ -90,7 +90,7 @@ public class Gift : MonoBehaviour {
 			Vector3 endPos = MenuManager.instance.gold.transform.position;
 
 			FlyingCoins.instance.MoveCookies((Vector2)transform.position + Vector2.up * 4f,//position from
-				(Vector2)endPos,
+				endPos,
 				resourceAmount,//resources amount
 				new Vector2 (7f, 3f),//next resource spawn delay
 				1f);//resource angular velocity

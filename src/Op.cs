@@ -130,7 +130,7 @@ public class Op : MonoBehaviour {
         CharacterSelectMenu.onStartButton += onStartButton = (object sender, System.EventArgs e) => {
             animationTimer = 0;
             animator.SetTrigger ("reset");
-            float avg = (float)PlayerPrefs.GetInt ("diffAvg2", 0) / 100f;
+            float avg = PlayerPrefs.GetInt ("diffAvg2", 0) / 100f;
             // The run starts at startDiffPercent of the stored average, lowered by 0.05 for each
             // character beyond the first and never below 0. For example, avg 0.6 with 3 characters
             // gives 0.51 - 0.1 = 0.41.
@@ -221,8 +221,8 @@ public class Op : MonoBehaviour {
         // The count is capped at 2, so the new run weighs at least a third. For example, a stored
         // 0.5 and a run reaching 0.8 give (2*0.5 + 0.8)/3 = 0.6.
         int i = Mathf.Min(PlayerPrefs.GetInt ("diffAmount", 0),2);
-        float d = (float)PlayerPrefs.GetInt ("diffAvg2", 0) / 100f;
-        float avg = ((float)i * d + difficulty) / (float)(i + 1);
+        float d = PlayerPrefs.GetInt ("diffAvg2", 0) / 100f;
+        float avg = (i * d + difficulty) / (i + 1);
 
         // Stored as an integer percent, so precision is 0.01.
         PlayerPrefs.SetInt ("diffAvg2", Mathf.RoundToInt (avg * 100));

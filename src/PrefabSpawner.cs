@@ -14,7 +14,7 @@ public class PrefabSpawner : MonoBehaviour {
       // Only logs; Instantiate then fails on a null prefab.
       if (prefab == null)
          Debug.LogError ("prefab is null",gameObject);
-      GameObject go = Instantiate (prefab) as GameObject;
+      GameObject go = Instantiate (prefab);
       Transform goTransform = go.transform; 
       Transform transform = this.transform;
       // Copies local values under the same parent, so the spawn lands exactly where the spawner

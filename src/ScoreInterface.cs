@@ -70,7 +70,7 @@ public class ScoreInterface : MonoBehaviour
                 // Searching most right digit. e.g. 914 % 10 = 4 will be right-most (10^0).
                 // Searching next right digit. e.g. ( 914 / (10^1=10) => (91.4)floored => 91 ) % 10 = 1 will be middle (10^1).
                 // Searching next right digit. e.g. ( 914 / (10^2=100) => (9.14)floored => 9 ) % 10 = 9 will be left-most (10^2).
-				int digit = ((int) Mathf.FloorToInt(value / order)) % 10;
+				int digit = Mathf.FloorToInt(value / order) % 10;
                 
                 // This is if scirpt has sprite object information in inspector.
                 digitObjects[i].sprite = digitSprirtes[digit];

@@ -314,7 +314,7 @@ public class SelectManager : MonoBehaviour
             if (tempToy.isEnabled == true)
             {
 
-                var clone = Instantiate(ToyUIManager.instance.myUIs[i], ToyUIManager.instance.myUIs[i].gameObject.transform.localPosition, Quaternion.identity) as ToyUI;
+                var clone = Instantiate(ToyUIManager.instance.myUIs[i], ToyUIManager.instance.myUIs[i].gameObject.transform.localPosition, Quaternion.identity);
                 theseUIs.Add(clone);
 
                 clone.transform.SetParent(getMore.transform.parent, false);
@@ -560,7 +560,7 @@ public class SelectManager : MonoBehaviour
                 thisToy.defaultBG.enabled = false;
                 thisToy.repairButton.SetActive(false);
 
-                thisToy.defaultImage.color = new Color((float)0, (float)0, (float)0);
+                thisToy.defaultImage.color = new Color(0, 0, 0);
             }
             else
             {
@@ -571,7 +571,7 @@ public class SelectManager : MonoBehaviour
                 thisToy.hammerTime.gameObject.SetActive(false);
                 thisToy.defaultBG.enabled = true;
 
-                thisToy.defaultImage.color = new Color((float)1, (float)1, (float)1);
+                thisToy.defaultImage.color = new Color(1, 1, 1);
                 if (thisToy.toy.currentHealth < thisToy.toy.characterPrefab.maxHealth)
                 {
                     thisToy.repairButton.SetActive(true);
@@ -621,7 +621,7 @@ public class SelectManager : MonoBehaviour
                 tempPos.x += 33;
                 // Tagged HeartClone so that KillHearts can find and remove every instance on the
                 // next enable.
-                thisToy.myHearts[i] = Instantiate(thisToy.hearth, new Vector3(tempPos.x, tempPos.y), Quaternion.identity) as Image;
+                thisToy.myHearts[i] = Instantiate(thisToy.hearth, new Vector3(tempPos.x, tempPos.y), Quaternion.identity);
                 thisToy.myHearts[i].tag = "HeartClone";
                 thisToy.myHearts[i].enabled = true;
                 thisToy.myHearts[i].transform.SetParent(thisToy.cloneHearts.transform, false);

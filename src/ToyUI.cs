@@ -392,7 +392,7 @@ public class ToyUI : MonoBehaviour
         // from cloning it again.
         if (toy.animCounter == 0)
         {
-            myAnim = Instantiate(defaultAnim, new Vector3(0, 0), Quaternion.identity) as GameObject;
+            myAnim = Instantiate(defaultAnim, new Vector3(0, 0), Quaternion.identity);
             // The "Clone" tag tells UpdateAbilities that this preview's animator is already
             // handled.
             myAnim.gameObject.tag = "Clone";

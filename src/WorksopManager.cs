@@ -270,7 +270,7 @@ public class WorksopManager : MonoBehaviour {
 			closedPos.x += (workshopCounter*284.2f + 142.1f);
 
 			for(; i > -1; i--){
-				closedTilesArray[i] = Instantiate(closedTile, new Vector3(0f, 0f), Quaternion.identity) as GameObject;
+				closedTilesArray[i] = Instantiate(closedTile, new Vector3(0f, 0f), Quaternion.identity);
 				closedTilesArray[i].gameObject.SetActive(true);
 				closedTilesArray[i].transform.SetParent(closedTile.transform.parent, false);
 				closedTilesArray[i].transform.localPosition = closedPos;
@@ -285,7 +285,7 @@ public class WorksopManager : MonoBehaviour {
 			closedPos.x += (workshopCounter*284.2f + 142.1f);
 
 			for(; i > -1; i--){
-				closedTilesArray[i] = Instantiate(closedTile, new Vector3(0f, 0f), Quaternion.identity) as GameObject;
+				closedTilesArray[i] = Instantiate(closedTile, new Vector3(0f, 0f), Quaternion.identity);
 				closedTilesArray[i].gameObject.SetActive(true);
 				closedTilesArray[i].transform.SetParent(closedTile.transform.parent, false);
 				closedTilesArray[i].transform.localPosition = closedPos;
@@ -309,7 +309,7 @@ public class WorksopManager : MonoBehaviour {
 		// With ratio 1 and 6 toys, 6 > 4, so the width becomes the baseline minus (6 - 5) * 284.2
 		// - 142.1, which is 426.3 less.
 		if(workshopCounter > Mathf.FloorToInt(4f/resizeRatio)){
-			rTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, rTransform.sizeDelta.x - ((float)workshopCounter-(5f/resizeRatio))*284.2f - 142.1f);
+			rTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, rTransform.sizeDelta.x - (workshopCounter-(5f/resizeRatio))*284.2f - 142.1f);
 		}else{
 			rTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, MenuManager.instance.GetWSOldSize());
 		}
