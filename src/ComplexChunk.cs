@@ -146,8 +146,7 @@ public class ComplexChunk : Chunk {
       endChunks = new List<Chunk>();
 
       cachedTransform = transform;
-      Vector3 pos = cachedTransform.position;
-      difficulty = pos.x / 10.0f;
+      difficulty = cachedTransform.position.x / 10.0f;
       id = AppControl.GetIdFromName(gameObject.name);
       foreach(Transform child in startFolder) {
         Chunk chunk = child.GetComponent<Chunk>();

@@ -851,10 +851,9 @@ public class MapGenerator : MonoBehaviour
 		this.chunkLastUsedTime [newChunk.id] = Time.time;
 		newChunk.gameObject.SetActive (true);
 
-		Transform tr = newChunk.transform;
 		// Places the chunk so its left edge sits at the current exit x and its enter height
 		// matches the exit y.
-		tr.position = this.exitPosition - Vector2.right * newChunk.leftBottom.x - Vector2.up * newChunk.enterPosition;
+		newChunk.transform.position = this.exitPosition - Vector2.right * newChunk.leftBottom.x - Vector2.up * newChunk.enterPosition;
 
 		#region Add chunk to active list
 		this.generatedChunks.Add (newChunk);

@@ -283,8 +283,7 @@ public class Op : MonoBehaviour {
     private IEnumerator GetAnimationLength () {
         // Waits one frame so the Animator has entered its state and its length is valid.
         yield return new WaitForEndOfFrame ();
-        AnimatorStateInfo info = animator.GetCurrentAnimatorStateInfo (0);
-        animationLength = info.length;
+        animationLength = animator.GetCurrentAnimatorStateInfo (0).length;
     }
 
     private IEnumerator MakeMoreChunksFastDebug () {

@@ -301,10 +301,8 @@ public class SelectManager : MonoBehaviour
         selectForCookieImage = new Dictionary<ToyUI, Image>();
         // The strip is enabledToysCounter × forBalazs wide and is offset by half of one less than
         // that, which puts slot 0 at the centre. Example: 4 toys at 150 gives width 600 and x 225.
-        Vector3 newForBalazs = new Vector3(MenuManager.instance.enabledToysCounter * forBalazs, myImage.rectTransform.sizeDelta.y);
-        myImage.rectTransform.sizeDelta = newForBalazs;
-        Vector3 mySize = new Vector3(forBalazs * (MenuManager.instance.enabledToysCounter - 1) / 2, myImage.rectTransform.localPosition.y);
-        myImage.rectTransform.localPosition = mySize;
+        myImage.rectTransform.sizeDelta = new Vector2(MenuManager.instance.enabledToysCounter * forBalazs, myImage.rectTransform.sizeDelta.y);
+        myImage.rectTransform.localPosition = new Vector3(forBalazs * (MenuManager.instance.enabledToysCounter - 1) / 2, myImage.rectTransform.localPosition.y);
         // j counts only enabled toys, so clone positions and list indexes stay compact even when
         // myToys has disabled entries in between.
         j = 0; //counter

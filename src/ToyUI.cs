@@ -401,13 +401,10 @@ public class ToyUI : MonoBehaviour
             // The clone is only a preview, so its gameplay script and own Animator are disabled;
             // the container animator drives the menu pose.
             tempScrollScript.enabled = false;
-            Animator tempAnim = myAnim.GetComponent<Animator>();
-            tempAnim.enabled = false;
+            myAnim.GetComponent<Animator>().enabled = false;
             characterContainerAnimator = tempScrollScript.containerAnimator;
             myAnim.gameObject.transform.parent = defaultBG.gameObject.transform.parent;
-            Transform myTransform = myAnim.gameObject.transform;
-            Vector3 tempPos = defaultImage.transform.localPosition;
-            myAnim.transform.localPosition = tempPos;
+            myAnim.transform.localPosition = defaultImage.transform.localPosition;
             myAnim.gameObject.transform.localScale = characterScale;
             defaultImage.enabled = false;
             if (myAnim.gameObject.activeInHierarchy)
