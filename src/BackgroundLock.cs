@@ -46,19 +46,19 @@ public class BackgroundLock : MonoBehaviour
 
         Vector3 pos = cachedTransform.position;
 
-        float setLeradesTo = cameraLinePosition.y;
-        float extraMutiply = 0;
+        float cameraLineY = cameraLinePosition.y;
+        float spawnerYOffset = 0;
         if (spawner != null)
         {
             // Lowers deeper pieces by yOffsetByZ per unit of depth, the same term the spawner used
             // when placing them.
-            setLeradesTo -= (spawner.yOffsetByZ * (cachedTransform.position.z - cameraLinePosition.z));
-            extraMutiply = spawner.yOffset;
+            cameraLineY -= (spawner.yOffsetByZ * (cachedTransform.position.z - cameraLinePosition.z));
+            spawnerYOffset = spawner.yOffset;
         }
 
         // Intensity 1 follows the camera line, 0 follows the camera y. Example: intensity 0.5,
         // line y 10, camera y 4 gives 7 before the offsets are added.
-        pos.y = intensity * setLeradesTo + (1-intensity) * CameraScript.instance.cachedTransform.position.y + yOffset + extraMutiply;
+        pos.y = intensity * cameraLineY + (1-intensity) * CameraScript.instance.cachedTransform.position.y + yOffset + spawnerYOffset;
 
         cachedTransform.position = pos;
     }
@@ -73,12 +73,12 @@ public class BackgroundLock : MonoBehaviour
             var sprite = spRenderer.sprite;
             // World size is texture pixels over pixels per unit, times absolute scale so mirrored
             // sprites stay positive. Example: 256 px at 100 ppu, scale -2 gives 5.12.
-            var mesh = sprite.textureRect.size / sprite.pixelsPerUnit;
+            var size = sprite.textureRect.size / sprite.pixelsPerUnit;
 
-            mesh.x *= Mathf.Abs(this.transform.localScale.x);
-            mesh.y *= Mathf.Abs(this.transform.localScale.y);
+            size.x *= Mathf.Abs(this.transform.localScale.x);
+            size.y *= Mathf.Abs(this.transform.localScale.y);
 
-            return mesh;
+            return size;
         }
         Debug.LogWarning("Spriterenderer is missing", this.gameObject);
         return Vector2.zero;

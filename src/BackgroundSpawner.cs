@@ -74,24 +74,24 @@ public class BackgroundSpawner : MonoBehaviour
 
     void Start()
     {
-        foreach (Background bgLock in uniqueBackgrounds)
+        foreach (Background bg in uniqueBackgrounds)
         {
-            bgLock.background.gameObject.SetActive(false);
+            bg.background.gameObject.SetActive(false);
         }
 
         // Starting spawns each unique background once and switches bursts from the start burst to
         // difficulty-chosen ones.
         CharacterSelectMenu.onStartButton += onStartButton = delegate (object sender, System.EventArgs e) {
-            foreach (Background bgLock in uniqueBackgrounds)
-                StartCoroutine(SpawnDelayed(bgLock));
+            foreach (Background bg in uniqueBackgrounds)
+                StartCoroutine(SpawnDelayed(bg));
             startChunks = false;
         };
 
         SceneController.onRestartGame += onRestartGame = delegate (object sender, System.EventArgs e) {
-            foreach (Background bgLock in uniqueBackgrounds)
+            foreach (Background bg in uniqueBackgrounds)
             {
-                bgLock.background.used = false;
-                bgLock.background.gameObject.SetActive(false);
+                bg.background.used = false;
+                bg.background.gameObject.SetActive(false);
             }
         };
     }
@@ -232,7 +232,7 @@ public class BackgroundSpawner : MonoBehaviour
 
         float z = Random.Range(bg.background.minimumZ, bg.background.maximumZ);
         bg.background.spriteSize = bg.background.GetSize();
-        float imageX = bg.background.spriteSize.x / 2;
+        float halfImageX = bg.background.spriteSize.x / 2;
 
         float cameraZ = CameraScript.instance.cachedTransform.position.z;
         float cameraRightX = (CameraScript.instance.cameraSize.x / 2) / -cameraZ * (z - cameraZ);
@@ -241,7 +241,7 @@ public class BackgroundSpawner : MonoBehaviour
 
         Vector3 tmp;
 
-        tmp.x = cameraPos.x + cameraRightX + imageX;
+        tmp.x = cameraPos.x + cameraRightX + halfImageX;
         tmp.y = cameraPos.y;
         tmp.z = z;
 

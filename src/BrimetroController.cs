@@ -246,14 +246,14 @@ public class BrimetroController : MonoBehaviour
                         && list[i].y > 0
                         && list[i].y > chunk.exitPosition - chunk.leftBottom.y)
                     {
-                        var AdjustVertical = 0;
+                        var spriteIndex = 0;
                         if (i > 1)
                         {
                             // Uses the second sprite when the segment before was rising by more
                             // than half a unit.
                             if (list[i-2].y < list[i-1].y - 0.5f)
                             {
-                                AdjustVertical = 1;
+                                spriteIndex = 1;
                             }
                         }
                         AddEdgeFix(chunk.cachedTransform.position 
@@ -261,7 +261,7 @@ public class BrimetroController : MonoBehaviour
                                    chunk.cachedTransform.position 
                                    + (Vector3)(chunk.leftBottom + list[i]),
                                    chunk,
-                                   AdjustVertical);
+                                   spriteIndex);
                     }
                     else
                     {

@@ -92,12 +92,12 @@ public class CharacterSelectMenu : MonoBehaviour
         // hidden.
         SceneController.onRestartGame += onRestartGame = (sender, e) => 
         {
-            int x = GetCharacterAmount();
-            SetGameSpeed(x);
-            TurnOn(x);
+            int playerCount = GetCharacterAmount();
+            SetGameSpeed(playerCount);
+            TurnOn(playerCount);
             if (ToyManager.instance == null)
             {
-                SpawnRandomCharacters(x);
+                SpawnRandomCharacters(playerCount);
                 containerAnimator.SetBool("selectEnabled", false);
             }
 
@@ -453,15 +453,15 @@ public class CharacterSelectMenu : MonoBehaviour
         }
 
 
-        int flafTheMinCharactersNumbers = 1;
+        int minCharacterCount = 1;
         if (AppControl.firstSession)
         {
-            flafTheMinCharactersNumbers = 2;
+            minCharacterCount = 2;
         }
 
         // The first session always gets at least two players; the max also lifts a toy count below
         // 1 back up.
-        return Mathf.Max(flafTheMinCharactersNumbers, playerCount);
+        return Mathf.Max(minCharacterCount, playerCount);
 
     }
 

@@ -14,7 +14,7 @@ public class Coin : Item {
   Animator animator;
   Transform cachedTransform;
   Transform childTransform;
-  bool enabled;
+  bool collectable;
   SpriteRenderer[] spriteRenderers;
   Collider2D collider;
   bool initCalled;
@@ -32,9 +32,9 @@ public class Coin : Item {
   float sinAngle;
 
   void OnTriggerEnter2D(Collider2D coll) {
-    if(coll.CompareTag("Player") && enabled) {
+    if(coll.CompareTag("Player") && collectable) {
       // Cleared first so a second overlap in the same frame cannot collect twice.
-      enabled = false;
+      collectable = false;
       if(coinType == PickupSoundHandler.PickupType.cookie) {
         AppControl.AddCookies(1);
       } else {
@@ -87,7 +87,7 @@ public class Coin : Item {
         }
       }
 
-      if(coinmagnetActive && enabled) {
+      if(coinmagnetActive && collectable) {
         // An immortal target releases the coin and re-enables scanning so another character can
         // pick it up.
         if(coinMagnetTarget.immortal) {
@@ -110,7 +110,7 @@ public class Coin : Item {
 
   void Update() {
     if(initCalled) {
-      if(coinmagnetActive && enabled) {
+      if(coinmagnetActive && collectable) {
         // Extrapolates between physics steps: the last fixed-step position plus the per-step move
         // scaled by the part of a step since then, so the flight looks smooth at any frame rate.
         cachedTransform.position = fixedUpdatePosition + diffPosition * ((Time.time - Time.fixedTime) / Time.fixedDeltaTime);
@@ -203,7 +203,7 @@ public class Coin : Item {
     }
 
     initCalled = true;
-    enabled = true;
+    collectable = true;
 
     // Seeds the bob phase from world position so neighbouring coins bob out of step; the floor
     // term wraps it into the range 0 to 2*PI.
@@ -217,7 +217,7 @@ public class Coin : Item {
       Debug.LogError("Init () is not called yet", gameObject);
     }
 
-    enabled = true;
+    collectable = true;
     cachedTransform.localPosition = startLocalPosition;
     cachedTransform.localScale = startLocalScale;
 
@@ -253,7 +253,7 @@ public class Coin : Item {
     }
 
     // Disabling here also stops magnet movement in Update and FixedUpdate.
-    enabled = false;
+    collectable = false;
     coinMagnetTarget = null;
 
     if(coinType == PickupSoundHandler.PickupType.present || coinType == PickupSoundHandler.PickupType.cashbag) {

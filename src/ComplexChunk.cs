@@ -97,10 +97,10 @@ public class ComplexChunk : Chunk {
       objectList = new GameObject[(int)(rightTop.x - leftBottom.x), (int)(rightTop.y - leftBottom.y)];
       for(int i = 0 ; i < actualChunks.Count ; i++) {
         Vector2 leftBottomRelativeToParent = (Vector2)actualChunks[i].cachedTransform.localPosition + actualChunks[i].leftBottom - leftBottom;
-        var temp = actualChunks[i].GetGroundArray();
+        var pieceGround = actualChunks[i].GetGroundArray();
         for(int x = 0 ; x < (int)(actualChunks[i].rightTop.x - actualChunks[i].leftBottom.x) ; x++) {
           for(int y = 0 ; y < (int)(actualChunks[i].rightTop.y - actualChunks[i].leftBottom.y) ; y++) {
-            objectList[(int)leftBottomRelativeToParent.x + x, (int)leftBottomRelativeToParent.y + y] = temp[x, y];
+            objectList[(int)leftBottomRelativeToParent.x + x, (int)leftBottomRelativeToParent.y + y] = pieceGround[x, y];
           }
         }
       }

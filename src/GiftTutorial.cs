@@ -13,7 +13,7 @@ public class GiftTutorial : MonoBehaviour
 	public Image image;
 
 	bool active;
-	bool sp = true;
+	bool showingSprite1 = true;
 
 	void Awake()
 	{
@@ -97,10 +97,10 @@ public class GiftTutorial : MonoBehaviour
 	{
 		while (gameObject.activeInHierarchy)
 		{
-			// Since sp starts true, sprite2 is shown first; the images then swap every half
+			// Since showingSprite1 starts true, sprite2 is shown first; the images then swap every half
 			// second.
-			sp = !sp;
-			if (sp)
+			showingSprite1 = !showingSprite1;
+			if (showingSprite1)
 			{
 				image.sprite = sprite1;
 			}

@@ -26,7 +26,7 @@ public class MenuManager : MonoBehaviour {
 	private Vector3 endPos,startPos,screenPos;
 	private float wsOldSize;
 	private bool isEntering;
-	private Vector3 oldScale;
+	private Vector3 targetScale;
 	private Vector3 shelfStartPos;
 	private Vector3 camstart;
 	public Camera camera { get; private set; }
@@ -81,8 +81,8 @@ public class MenuManager : MonoBehaviour {
 			// The shop grows toward 1.1 and counts as open once past 1.08; Slerp with a deltaTime
 			// factor eases in and never lands exactly, so thresholds are used.
 			if (cookieShop.transform.localScale.x < 1.08f) {
-				oldScale = new Vector3 (1.1f, 1.1f, 1.1f);
-				cookieShop.transform.localScale = Vector3.Slerp (cookieShop.transform.localScale, oldScale, Time.deltaTime * 6f);
+				targetScale = new Vector3 (1.1f, 1.1f, 1.1f);
+				cookieShop.transform.localScale = Vector3.Slerp (cookieShop.transform.localScale, targetScale, Time.deltaTime * 6f);
 				SetCookieShopAlphas (true);
 			} else if (isEntering) {
 				// Runs every frame while open, starting a new raycaster refresh coroutine each
@@ -92,8 +92,8 @@ public class MenuManager : MonoBehaviour {
 		} 
 		else if(!isEntering) {
 			if (cookieShop.transform.localScale.x > 0.02f) {
-				oldScale = new Vector3 (0f, 0f, 0f);
-				cookieShop.transform.localScale = Vector3.Slerp (cookieShop.transform.localScale, oldScale, Time.deltaTime * 6f);
+				targetScale = new Vector3 (0f, 0f, 0f);
+				cookieShop.transform.localScale = Vector3.Slerp (cookieShop.transform.localScale, targetScale, Time.deltaTime * 6f);
 				SetCookieShopAlphas (false);
 			} 
 		}
@@ -220,9 +220,9 @@ public class MenuManager : MonoBehaviour {
 		Debug.LogWarning ("DebugResetAllData ()");
 	}
 
-	public void SetCookieShopAlphas(bool l){
+	public void SetCookieShopAlphas(bool opening){
 		float i;
-		if(l){
+		if(opening){
 			i=0f;
 		}
 		else{

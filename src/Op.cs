@@ -198,8 +198,8 @@ public class Op : MonoBehaviour {
         }
     }
 
-    public void RegisterCharacterSpawner (CharacterSpawner instance) {
-        characterSpawner = instance;
+    public void RegisterCharacterSpawner (CharacterSpawner spawner) {
+        characterSpawner = spawner;
     }
 
     public void SetEndOfAnimationDifficultyRaw () {

@@ -44,7 +44,7 @@ public class ShelfScreen : MonoBehaviour
 		}
 
 		{
-			bool index0Found = false;
+			bool targetFound = false;
 			List<ToyUI> sortedUis = new List<ToyUI>(ToyUIManager.instance.myUIs);
 			sortedUis.Sort((ToyUI p1, ToyUI p2) => 
             { 
@@ -55,9 +55,9 @@ public class ShelfScreen : MonoBehaviour
 			{
 				// Targets the first item from the top that is still locked and is not sold for
 				// real money.
-				if (!sortedUis[i].toy.isEnabled && !sortedUis[i].toy.forRealMoney && !index0Found)
+				if (!sortedUis[i].toy.isEnabled && !sortedUis[i].toy.forRealMoney && !targetFound)
 				{
-					index0Found = true;
+					targetFound = true;
 					// Rows of four: item 9 of 20 is in row 2 of rows 0 to 4, giving 1 - 2/4 = 0.5;
 					// a partial last row counts as a row, and a single row stays at the top.
 					destVerticalNormalizedPosition = 1f - Mathf.Floor(i / 4) / Mathf.Max(1f, Mathf.Ceil(sortedUis.Count / 4f) - 1);

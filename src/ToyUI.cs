@@ -111,9 +111,9 @@ public class ToyUI : MonoBehaviour
         MenuManager.instance.setAmounts(AppControl.GetCoins(), AppControl.GetCookies());
         // Every card is redrawn because the coin total changed, which can enable or grey out other
         // cards' gold buttons.
-        foreach (ToyUI UIs in ToyUIManager.instance.myUIs)
+        foreach (ToyUI ui in ToyUIManager.instance.myUIs)
         {
-            UIs.UpdateImage();
+            ui.UpdateImage();
         }
         if (MenuManager.instance.buyParticle != null)
         {
@@ -147,9 +147,9 @@ public class ToyUI : MonoBehaviour
         if (MenuManager.instance != null)
         {
             MenuManager.instance.setAmounts(AppControl.GetCoins(), AppControl.GetCookies());
-            foreach (ToyUI UIs in ToyUIManager.instance.myUIs)
+            foreach (ToyUI ui in ToyUIManager.instance.myUIs)
             {
-                UIs.UpdateImage();
+                ui.UpdateImage();
             }
 
             if (MenuManager.instance.buyParticle != null)
@@ -224,10 +224,10 @@ public class ToyUI : MonoBehaviour
     }
 
     /// <summary>
-    /// i is the y offset the icon row moves to when no price plate is showing, so it sits lower on
+    /// rowY is the y offset the icon row moves to when no price plate is showing, so it sits lower on
     /// priced cards.
     /// </summary>
-    public void UpdateAbilities(int i = 30)
+    public void UpdateAbilities(int rowY = 30)
     {
 
         // Cards with no buy buttons hide the heart and ability icons entirely.
@@ -324,10 +324,10 @@ public class ToyUI : MonoBehaviour
                 Vector3 tempBreak = abilityBreak.gameObject.transform.localPosition;
                 Vector3 tempJump = abilityJump.gameObject.transform.localPosition;
                 Vector3 tempMagnet = abilityMagnet.gameObject.transform.localPosition;
-                tempHeart.y = i;
-                tempBreak.y = i;
-                tempJump.y = i;
-                tempMagnet.y = i;
+                tempHeart.y = rowY;
+                tempBreak.y = rowY;
+                tempJump.y = rowY;
+                tempMagnet.y = rowY;
                 hearth.gameObject.transform.localPosition = tempHeart;
                 abilityBreak.gameObject.transform.localPosition = tempBreak;
                 abilityJump.gameObject.transform.localPosition = tempJump;
@@ -397,12 +397,12 @@ public class ToyUI : MonoBehaviour
             // handled.
             myAnim.gameObject.tag = "Clone";
             myAnim.SetActive(true);
-            CharacterScript tempScrollScript = myAnim.GetComponent<CharacterScript>();
+            CharacterScript characterScript = myAnim.GetComponent<CharacterScript>();
             // The clone is only a preview, so its gameplay script and own Animator are disabled;
             // the container animator drives the menu pose.
-            tempScrollScript.enabled = false;
+            characterScript.enabled = false;
             myAnim.GetComponent<Animator>().enabled = false;
-            characterContainerAnimator = tempScrollScript.containerAnimator;
+            characterContainerAnimator = characterScript.containerAnimator;
             myAnim.gameObject.transform.parent = defaultBG.gameObject.transform.parent;
             myAnim.transform.localPosition = defaultImage.transform.localPosition;
             myAnim.gameObject.transform.localScale = characterScale;
@@ -497,10 +497,10 @@ public class ToyUI : MonoBehaviour
 
         // Centre of the row of enabled toys: with 5 enabled it is 2, so the middle card has offset
         // 0.
-        float gecimunka = (MenuManager.instance.enabledToysCounter - 1) / 2.0f;
+        float centerIndex = (MenuManager.instance.enabledToysCounter - 1) / 2.0f;
         // Offset in card widths between this card and the selected index; its rounded size is how
         // many steps the strip moves.
-        float deltaOffSet = this.transform.localPosition.x / SelectManager.instance.forBalazs + gecimunka - SelectManager.instance.toyIndex;
+        float deltaOffSet = this.transform.localPosition.x / SelectManager.instance.forBalazs + centerIndex - SelectManager.instance.toyIndex;
 
         SelectManager.instance.moveToNextToy = Mathf.RoundToInt(Mathf.Abs(deltaOffSet));
         SelectManager.instance.tempPos = SelectManager.instance.myImage.transform.localPosition - Vector3.right * SelectManager.instance.forBalazs * deltaOffSet;
