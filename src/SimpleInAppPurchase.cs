@@ -17,15 +17,15 @@ public class SimpleInAppPurchase : MonoBehaviour
         priceLabel.text = GameBillingManager.GetLocalizedPriceWithSymbol(productID);
         if (productID == "cookiepack_small")
         {
-            amountLabel.text = (15).ToString();
+            amountLabel.text = GameBillingManager.COOKIEPACKAMOUNT_SMALL.ToString();
         }
         else if (productID == "cookiepack_medium")
         {
-            amountLabel.text = (40).ToString();
+            amountLabel.text = GameBillingManager.COOKIEPACKAMOUNT_MEDIUM.ToString();
         }
         else if (productID == "cookiepack_large")
         {
-            amountLabel.text = (120).ToString();
+            amountLabel.text = GameBillingManager.COOKIEPACKAMOUNT_LARGE.ToString();
         }
         else if (productID == "cookiepack_unlimited")
         {
@@ -62,15 +62,15 @@ public class SimpleInAppPurchase : MonoBehaviour
 
         if (productID == "cookiepack_small")
         {
-            AnalyticsControl.CookieShopBuyCookiesRequest(15);
+            AnalyticsControl.CookieShopBuyCookiesRequest(GameBillingManager.COOKIEPACKAMOUNT_SMALL);
         }
         else if (productID == "cookiepack_medium")
         {
-            AnalyticsControl.CookieShopBuyCookiesRequest(40);
+            AnalyticsControl.CookieShopBuyCookiesRequest(GameBillingManager.COOKIEPACKAMOUNT_MEDIUM);
         }
         else if (productID == "cookiepack_large")
         {
-            AnalyticsControl.CookieShopBuyCookiesRequest(120);
+            AnalyticsControl.CookieShopBuyCookiesRequest(GameBillingManager.COOKIEPACKAMOUNT_LARGE);
         }
         else if (productID == "cookiepack_unlimited")
         {
