@@ -515,7 +515,7 @@ public class CharacterSelectMenu : MonoBehaviour
             placeHolders[i].empty.enabled = true;
 
             Vector3 tmp = Vector3.zero;
-            tmp.x = Op.instance.characterSpawner.transform.position.x + Op.instance.characterSpawner.distance * (i);
+            tmp.x = Op.instance.characterSpawner.transform.position.x + Op.instance.characterSpawner.distance * i;
             tmp.y = Op.instance.characterSpawner.transform.position.y;
             // Index i sets the x offset but the slot filled is characterAmount - 1 - i, so slot 0
             // ends up furthest right, matching CharacterSpawner.AddPlayer.

@@ -7,7 +7,7 @@ public class DLog : MonoBehaviour {
 
   public bool _analytics = false;
   public bool _unimplemented = false;
-  public bool _warning = default(bool);
+  public bool _warning = false;
   public bool _other = true;
   public bool _unknown = true;
 

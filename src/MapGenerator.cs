@@ -43,8 +43,8 @@ public class MapGenerator : MonoBehaviour
 	public float trapezeMinimumScale = 0.05f;
 
 	[Header("Debug")]
-	public bool printCauchy = new bool();
-	public bool debugInBuild = new bool();
+	public bool printCauchy = false;
+	public bool debugInBuild = false;
 	public List<Chunk> debugChunks = new List<Chunk>();
 
 	private List<Chunk> temporaryChunkList;
@@ -739,7 +739,7 @@ public class MapGenerator : MonoBehaviour
 			// reaching maximumAmount+1.
 			float s = (difficulty - this.minimumDifficulty) / (this.maximumDifficulty - this.minimumDifficulty);
 
-			int amount = Mathf.FloorToInt ((this.minimumAmount + 1 + (1 - s) * (this.maximumAmount - this.minimumAmount - 0.001f)));
+			int amount = Mathf.FloorToInt (this.minimumAmount + 1 + (1 - s) * (this.maximumAmount - this.minimumAmount - 0.001f));
 			if (amount > 0)
 			{
 				SpawnFillerChunk (amount, nextChunk);
@@ -778,7 +778,7 @@ public class MapGenerator : MonoBehaviour
 				#endregion
 
 				// If even the narrowest pooled filler is wider than the remaining amount, the pool
-				// is doubled so a narrower duplicate is not among them; the pool is sorted again
+				// is doubled so a narrower duplicate is now among them; the pool is sorted again
 				// because copies are appended at the end.
 				if (this.pooledFillerChunks [0].rightTop.x > this.pooledFillerChunks [0].leftBottom.x + amount + Mathf.Epsilon)
 				{

@@ -8,8 +8,7 @@ public class RandomTurnOff : RandomItems {
 
    public override void Init(bool turnOnAll = false) {
       if (!gameObject.activeSelf && turnOnAll) {
-         if (turnOnAll)
-            gameObject.SetActive (true);
+         gameObject.SetActive (true);
       }
       itemList = new List<Item> (GetComponentsInChildren<Item>());
       Item it = GetComponent<Item> ();

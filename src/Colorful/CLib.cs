@@ -13,15 +13,15 @@ namespace Colorful
         /// </summary>
         public const float PI_2 = Mathf.PI / 2f;
         /// <summary>
-        /// A full turn in radians, about 6.2832. Frac floors toward negative infinity, so
-        /// Frac(-0.25) returns 0.75.
+        /// A full turn in radians, about 6.2832.
         /// </summary>
         public const float PI2 = Mathf.PI * 2f;
 
         /// <summary>
         /// Fractional part of x. I.E. x - floor(x)
         /// 
-        /// Unlike the HLSL version, x can be negative.
+        /// Unlike the HLSL version, x can be negative: Frac floors toward negative infinity, so
+        /// Frac(-0.25) returns 0.75.
         /// </summary>
         public static float Frac(float f) { return f - Mathf.Floor(f); }
 
