@@ -45,17 +45,17 @@ public static class GameScene {
 		circleGo.AddComponent<Animator> ();
 		var circle = circleGo.AddComponent<EndingCircle> ();
 
-		var brimGo = Build.Obj ("BrimetroController", r);
-		var brim = brimGo.AddComponent<BrimetroController> ();
-		brim.rockyFill = Paths (brimGo, "RockyFill");
-		brim.rockyEdge = Paths (brimGo, "RockyEdge");
-		brim.icyFill = Paths (brimGo, "IcyFill");
-		brim.icyEdge = Paths (brimGo, "IcyEdge");
-		brim.rockyEdgeFixImage = Build.Sprite ("rocky edge fix");
-		brim.rockyEdgeFixImage2 = Build.Sprite ("rocky edge fix 2");
-		var fix = Build.Obj ("RockyEdgeFix", brimGo.transform, false);
-		fix.AddComponent<SpriteRenderer> ().sprite = brim.rockyEdgeFixImage;
-		brim.rockyEdgeFix = new List<Transform> { fix.transform };
+		var ferrGo = Build.Obj ("FerrController", r);
+		var ferr = ferrGo.AddComponent<FerrController> ();
+		ferr.rockyFill = Paths (ferrGo, "RockyFill");
+		ferr.rockyEdge = Paths (ferrGo, "RockyEdge");
+		ferr.icyFill = Paths (ferrGo, "IcyFill");
+		ferr.icyEdge = Paths (ferrGo, "IcyEdge");
+		ferr.rockyEdgeFixImage = Build.Sprite ("rocky edge fix");
+		ferr.rockyEdgeFixImage2 = Build.Sprite ("rocky edge fix 2");
+		var fix = Build.Obj ("RockyEdgeFix", ferrGo.transform, false);
+		fix.AddComponent<SpriteRenderer> ().sprite = ferr.rockyEdgeFixImage;
+		ferr.rockyEdgeFix = new List<Transform> { fix.transform };
 
 		var map = Build.Obj ("MapGenerator", r).AddComponent<MapGenerator> ();
 		Chunks.Fill (map);
@@ -111,8 +111,8 @@ public static class GameScene {
 		animator.defaultState = clip.name;
 	}
 
-	static List<Brimetro2D_Path> Paths (GameObject parent, string name) {
-		return new List<Brimetro2D_Path> { Build.Obj (name, parent.transform, false).AddComponent<Brimetro2D_Path> () };
+	static List<Ferr2D_Path> Paths (GameObject parent, string name) {
+		return new List<Ferr2D_Path> { Build.Obj (name, parent.transform, false).AddComponent<Ferr2D_Path> () };
 	}
 
 	static ParticleSystem Particles (Transform parent, string name) {

@@ -35,8 +35,8 @@ public class Chunk : MonoBehaviour
 	List<Item> itemList;
 	Dictionary<GameObject, DefaultBlock> defaultBlocks;
 	
-	private Vector2 brimetroEdgeRandom = Vector2.one * 0.05f;
-	private Vector2 brimetroNormalRandom = Vector2.one * 0.2f;
+	private Vector2 ferrEdgeRandom = Vector2.one * 0.05f;
+	private Vector2 ferrNormalRandom = Vector2.one * 0.2f;
 	private Vector2 firstColor0Position = -Vector2.up;
 	private Vector2 firstColor1Position = -Vector2.up;
 	private Vector2 firstColor2Position = -Vector2.up;
@@ -605,8 +605,8 @@ public class Chunk : MonoBehaviour
 				// Points on the left, right or bottom border stay exact so outlines of
 				// neighbouring chunks line up; inner points get a small random jitter.
 				if (currentPosition.x > 0 && currentPosition.x < rightTop.x - leftBottom.x - 1 && currentPosition.y > 0) {
-					retVal.Add(currentPosition + Vector2.right * UnityEngine.Random.Range(-brimetroEdgeRandom.x, brimetroEdgeRandom.x)
-						+ Vector2.up * UnityEngine.Random.Range(-brimetroEdgeRandom.y, brimetroEdgeRandom.y));
+					retVal.Add(currentPosition + Vector2.right * UnityEngine.Random.Range(-ferrEdgeRandom.x, ferrEdgeRandom.x)
+						+ Vector2.up * UnityEngine.Random.Range(-ferrEdgeRandom.y, ferrEdgeRandom.y));
 				} else {
 					retVal.Add(currentPosition);
 				}
@@ -615,15 +615,15 @@ public class Chunk : MonoBehaviour
 				currentPosition += Vector2.right * Mathf.Cos(currentAngle) + Vector2.up * Mathf.Sin(currentAngle);
 			} else if (!thisLeft && thisRight) {
 				if (currentPosition.x > 0 && currentPosition.x < rightTop.x - leftBottom.x - 1 && currentPosition.y > 0) {
-					retVal.Add(currentPosition + Vector2.right * UnityEngine.Random.Range(-brimetroNormalRandom.x, brimetroNormalRandom.x)
-						+ Vector2.up * UnityEngine.Random.Range(0, brimetroNormalRandom.y));
+					retVal.Add(currentPosition + Vector2.right * UnityEngine.Random.Range(-ferrNormalRandom.x, ferrNormalRandom.x)
+						+ Vector2.up * UnityEngine.Random.Range(0, ferrNormalRandom.y));
 				}
 				
 				currentPosition += Vector2.right * Mathf.Cos(currentAngle) + Vector2.up * Mathf.Sin(currentAngle);
 			} else if (!thisLeft && !thisRight) {
 				if (currentPosition.x > 0 && currentPosition.x < rightTop.x - leftBottom.x - 1 && currentPosition.y > 0) {
-					retVal.Add(currentPosition + Vector2.right * UnityEngine.Random.Range(-brimetroEdgeRandom.x, brimetroEdgeRandom.x)
-						+ Vector2.up * UnityEngine.Random.Range(-brimetroEdgeRandom.y, brimetroEdgeRandom.y));
+					retVal.Add(currentPosition + Vector2.right * UnityEngine.Random.Range(-ferrEdgeRandom.x, ferrEdgeRandom.x)
+						+ Vector2.up * UnityEngine.Random.Range(-ferrEdgeRandom.y, ferrEdgeRandom.y));
 				} else {
 					retVal.Add(currentPosition);
 				}
@@ -632,8 +632,8 @@ public class Chunk : MonoBehaviour
 				currentPosition += Vector2.right * Mathf.Cos(currentAngle) + Vector2.up * Mathf.Sin(currentAngle);
 			} else if (thisLeft && !thisRight) {
 				if (currentPosition.x > 0 && currentPosition.x < rightTop.x - leftBottom.x - 1 && currentPosition.y > 0) {
-					Vector2 r = Vector2.right * UnityEngine.Random.Range(-brimetroEdgeRandom.x, 0)
-						+ Vector2.up * UnityEngine.Random.Range(0, brimetroEdgeRandom.y);
+					Vector2 r = Vector2.right * UnityEngine.Random.Range(-ferrEdgeRandom.x, 0)
+						+ Vector2.up * UnityEngine.Random.Range(0, ferrEdgeRandom.y);
 					Vector2 rotated = Vector2.right * (Mathf.Cos(-currentAngle) * r.x + Mathf.Sin(-currentAngle) * r.y)
 						+ Vector2.up * (-Mathf.Sin(-currentAngle) * r.x + Mathf.Cos(-currentAngle) * r.y);
 					retVal.Add(currentPosition + rotated);
@@ -666,27 +666,27 @@ public class Chunk : MonoBehaviour
 			yield return new WaitForSeconds (0.5f);
 		}
 		
-		BrimetroController.Type prevOutlineType = MapGenerator.instance.prevBrimetroType;
+		FerrController.Type prevOutlineType = MapGenerator.instance.prevFerrType;
 		
 		// Watching for the camera to pass starts before the outlines are added.
 		StartCoroutine (DisableIfNotUsed ());
 		
 		if (!CompareTag ("FillerChunk")) {
 			if (outlineColor0 != null) {
-				BrimetroController.Type type;
+				FerrController.Type type;
 				if (UnityEngine.Random.Range (0, 2) == 0) {
-					type = BrimetroController.Type.rocky;
+					type = FerrController.Type.rocky;
 				} else {
-					type = BrimetroController.Type.icy;
+					type = FerrController.Type.icy;
 				}
 				// A colour that meets the previous chunk at the left edge takes that chunk's
 				// outline type so the terrain style carries on across the seam.
 				if (leftColorIndex == 0) {
-					if (prevOutlineType != BrimetroController.Type.none) {
+					if (prevOutlineType != FerrController.Type.none) {
 						type = prevOutlineType;
 					}
 				}
-				BrimetroController.instance.AddOutline (this, outlineColor0, type);
+				FerrController.instance.AddOutline (this, outlineColor0, type);
 				
 				// The outline type reaching the right edge is handed to the next chunk.
 				if (rightColorIndex == 0) {
@@ -694,36 +694,36 @@ public class Chunk : MonoBehaviour
 				}
 			}
 			if (outlineColor1 != null) {
-				BrimetroController.Type type;
+				FerrController.Type type;
 				if (UnityEngine.Random.Range (0, 2) == 0) {
-					type = BrimetroController.Type.rocky;
+					type = FerrController.Type.rocky;
 				} else {
-					type = BrimetroController.Type.icy;
+					type = FerrController.Type.icy;
 				}
 				if (leftColorIndex == 1) {
-					if (prevOutlineType != BrimetroController.Type.none) {
+					if (prevOutlineType != FerrController.Type.none) {
 						type = prevOutlineType;
 					}
 				}
-				BrimetroController.instance.AddOutline (this, outlineColor1, type);
+				FerrController.instance.AddOutline (this, outlineColor1, type);
 				
 				if (rightColorIndex == 1) {
 					MapGenerator.instance.SetPrevOutlineType(type);
 				}
 			}
 			if (outlineColor2 != null) {
-				BrimetroController.Type type;
+				FerrController.Type type;
 				if (UnityEngine.Random.Range (0, 2) == 0) {
-					type = BrimetroController.Type.rocky;
+					type = FerrController.Type.rocky;
 				} else {
-					type = BrimetroController.Type.icy;
+					type = FerrController.Type.icy;
 				}
 				if (leftColorIndex == 2) {
-					if (prevOutlineType != BrimetroController.Type.none) {
+					if (prevOutlineType != FerrController.Type.none) {
 						type = prevOutlineType;
 					}
 				}
-				BrimetroController.instance.AddOutline (this, outlineColor2, type);
+				FerrController.instance.AddOutline (this, outlineColor2, type);
 				
 				if (rightColorIndex == 2) {
 					MapGenerator.instance.SetPrevOutlineType(type);
@@ -731,7 +731,7 @@ public class Chunk : MonoBehaviour
 			}
 			
 			if (rightColorIndex == -1) {
-				MapGenerator.instance.SetPrevOutlineType(BrimetroController.Type.none);
+				MapGenerator.instance.SetPrevOutlineType(FerrController.Type.none);
 			}
 		}
 	}
@@ -744,7 +744,7 @@ public class Chunk : MonoBehaviour
 			< cachedTransform.position.x + rightTop.x + extraSize);
 		
 		if (outlineColor0 != null || outlineColor1 != null || outlineColor2 != null) {
-			BrimetroController.instance.Remove (this);
+			FerrController.instance.Remove (this);
 		}
 		
 		// disableTurnOff holds the chunk active until cleared.

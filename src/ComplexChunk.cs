@@ -235,8 +235,8 @@ public class ComplexChunk : Chunk {
       yield return new WaitForSeconds(1.0f);
     } while(CameraScript.instance.cachedTransform.position.x - (CameraScript.instance.cameraSize.x / 2.0f + 1.0f) < cachedTransform.position.x + rightTop.x);
     actualChunks[actualChunks.Count - 1].gameObject.SetActive(false);
-    BrimetroController.instance.Remove(actualChunks[actualChunks.Count - 1]);
-    BrimetroController.instance.Remove(this);
+    FerrController.instance.Remove(actualChunks[actualChunks.Count - 1]);
+    FerrController.instance.Remove(this);
     actualChunks.Clear();
     MapGenerator.instance.ReturnToPool(this);
   }

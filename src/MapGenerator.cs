@@ -10,7 +10,7 @@ public class MapGenerator : MonoBehaviour
 	public static MapGenerator instance { get; private set; }
 	public Vector2 prevGetPosition { get; private set; }
 	public Vector2 exitPosition { get; private set; }
-	public BrimetroController.Type prevBrimetroType { get; private set; }
+	public FerrController.Type prevFerrType { get; private set; }
 	/// <summary>현재 생성된 지형 배열</summary>
 	public List<Chunk> generatedChunks { get; private set; }
 	public bool characterSelect { get; private set; }
@@ -313,7 +313,7 @@ public class MapGenerator : MonoBehaviour
 
 	public void Clean ()
 	{
-		BrimetroController.instance.Reset ();
+		FerrController.instance.Reset ();
 		this.firstFewChunks.Clear ();
 
 		foreach (Chunk chunk in this.generatedChunks.ToArray ())
@@ -708,9 +708,9 @@ public class MapGenerator : MonoBehaviour
 		}
 	}
 
-	public void SetPrevOutlineType (BrimetroController.Type rightType)
+	public void SetPrevOutlineType (FerrController.Type rightType)
 	{
-		this.prevBrimetroType = rightType;
+		this.prevFerrType = rightType;
 	}
 
 	private void SpawnFillerChunkManagger (Chunk nextChunk)
@@ -756,7 +756,7 @@ public class MapGenerator : MonoBehaviour
 
 		// With no previous outline type and a chunk that is not a complex child, no filler is
 		// placed at all.
-		if (this.prevBrimetroType == BrimetroController.Type.none && nextChunk.complexChunkChild == false)
+		if (this.prevFerrType == FerrController.Type.none && nextChunk.complexChunkChild == false)
 		{
 			Debug.LogWarning ("Failed to create 'FillerChunk' before " + nextChunk.name, nextChunk.gameObject);
 		}
@@ -815,7 +815,7 @@ public class MapGenerator : MonoBehaviour
 				#region Calculate pivot-down and pivot-up - check width
 				// pivotDown and pivotUp collect the bounding box of all placed fillers, from the
 				// lowest left-bottom corner to the rightmost edge and highest exit height, for
-				// BrimetroController.
+				// FerrController.
 				Vector2 newVec = pivotDown;
 				newVec.x = Mathf.Min (pivotDown.x, chunk.cachedTransform.position.x + chunk.leftBottom.x);
 				newVec.y = Mathf.Min (pivotDown.y, chunk.cachedTransform.position.y + chunk.leftBottom.y);
@@ -830,7 +830,7 @@ public class MapGenerator : MonoBehaviour
 
 			StartCoroutine
 			(
-				BrimetroController.instance.AddFillerChunk (pivotDown, pivotUp, nextChunk)
+				FerrController.instance.AddFillerChunk (pivotDown, pivotUp, nextChunk)
 			);
 		}
 		else

@@ -347,7 +347,7 @@ public class JobTests : IDisposable {
 		Assert.True (map.exitPosition.x > camera.position.x + 64);
 		Assert.Equal (map.GetCameraPosition (camera.position.x).y, camera.position.y, 3);
 		int paths = 0;
-		foreach (Brimetro2D_Path path in Host.Find ("BrimetroController").GetComponentsInChildren<Brimetro2D_Path> ())
+		foreach (Ferr2D_Path path in Host.Find ("FerrController").GetComponentsInChildren<Ferr2D_Path> ())
 			if (path.builtVerts.Length > 0) paths++;
 		Assert.True (paths > 4);
 	}

@@ -147,7 +147,7 @@ public class MapGeneratorRules : Rules {
 		map.minimumDifficulty = minimum;
 		map.maximumDifficulty = maximum;
 		map.StartGame ();
-		map.SetPrevOutlineType (BrimetroController.Type.rocky);
+		map.SetPrevOutlineType (FerrController.Type.rocky);
 		int before = map.generatedChunks.Count;
 		map.GenerateChunk ();
 		int sum = 0;

@@ -3,9 +3,9 @@ using System;
 
 //Describes a segment:
 [System.Serializable]
-public class Brimetro2DT_SegmentDescription
+public class Ferr2DT_SegmentDescription
 {
-  public Brimetro2DT_TerrainDirection applyTo;
+  public Ferr2DT_TerrainDirection applyTo;
   public float zOffset;
   public float yOffset;
 
@@ -17,10 +17,10 @@ public class Brimetro2DT_SegmentDescription
 
   public float capOffset;
 
-  public Brimetro2DT_SegmentDescription()
+  public Ferr2DT_SegmentDescription()
   {
     // Every new description starts with one 50x50 body rect, so body is never empty by default.
     body = new Rect[] { new Rect(0, 0, 50, 50) };
-    applyTo = Brimetro2DT_TerrainDirection.Top;
+    applyTo = Ferr2DT_TerrainDirection.Top;
   }
 }

@@ -1,8 +1,8 @@
-// Stand-in for the 2D terrain asset's path component: it keeps the path's points (local to the object); no mesh is built.
+// Stand-in for the Ferr2D terrain asset's path component: it keeps the path's points (local to the object); no mesh is built.
 using System.Collections.Generic;
 using UnityEngine;
 
-public class Brimetro2D_Path : MonoBehaviour {
+public class Ferr2D_Path : MonoBehaviour {
 	public List<Vector2> pathVerts = new List<Vector2> ();
 	// Host: the points as last re-centred (callers may clear pathVerts afterwards).
 	public Vector2[] builtVerts = new Vector2[0];

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-namespace Brimetro
+namespace Ferr
 {
   /// <summary>
   /// Sorts by the wrapped delegate; a null delegate fails only when Compare is first called.

@@ -1,4 +1,4 @@
-public enum Brimetro2DT_FillMode {
+public enum Ferr2DT_FillMode {
 	Closed,
 	Skirt,
 	None,
@@ -10,7 +10,7 @@ public enum Brimetro2DT_FillMode {
 /// <summary>
 /// None is 100, set apart from the four sides 0 to 3.
 /// </summary>
-public enum Brimetro2DT_TerrainDirection {
+public enum Ferr2DT_TerrainDirection {
 	Top = 0,
 	Left = 1,
 	Right = 2,
@@ -18,6 +18,6 @@ public enum Brimetro2DT_TerrainDirection {
 	None = 100
 }
 
-public interface Brimetro2D_IPath {
+public interface Ferr2D_IPath {
 	void Build(bool aFullRebuild);
 }

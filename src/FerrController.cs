@@ -2,21 +2,21 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-public class BrimetroController : MonoBehaviour
+public class FerrController : MonoBehaviour
 {
     public enum Type {rocky, icy, none};
 
-    public static BrimetroController instance { get; private set; }
+    public static FerrController instance { get; private set; }
 
-    public List<Brimetro2D_Path> rockyFill;
-    public List<Brimetro2D_Path> rockyEdge;
+    public List<Ferr2D_Path> rockyFill;
+    public List<Ferr2D_Path> rockyEdge;
 
     public Sprite rockyEdgeFixImage;
     public Sprite rockyEdgeFixImage2;
     public List<Transform> rockyEdgeFix;
 
-    public List<Brimetro2D_Path> icyFill;
-    public List<Brimetro2D_Path> icyEdge;
+    public List<Ferr2D_Path> icyFill;
+    public List<Ferr2D_Path> icyEdge;
 
     private List<Vector2> fillList;
     private List<Vector2> edgeList;
@@ -35,7 +35,7 @@ public class BrimetroController : MonoBehaviour
 
     public int poolSize = 16;
 
-    private Vector2 brimetroFillerRandom = Vector2.one * 0.2f;
+    private Vector2 ferrFillerRandom = Vector2.one * 0.2f;
 
     void Awake()
     {
@@ -50,11 +50,11 @@ public class BrimetroController : MonoBehaviour
         }
         else
         {
-            foreach (Brimetro2D_Path path in rockyFill)
+            foreach (Ferr2D_Path path in rockyFill)
             {
                 if (path.gameObject.activeSelf)
                 {
-                    DLog.Log("Brimetro2D_Path is not disabled", "warning", path.gameObject);
+                    DLog.Log("Ferr2D_Path is not disabled", "warning", path.gameObject);
                     path.gameObject.SetActive(false);
                 }
                 path.transform.position = Vector2.zero;
@@ -81,11 +81,11 @@ public class BrimetroController : MonoBehaviour
         }
         else
         {
-            foreach (Brimetro2D_Path path in rockyEdge)
+            foreach (Ferr2D_Path path in rockyEdge)
             {
                 if (path.gameObject.activeSelf)
                 {
-                    DLog.Log("Brimetro2D_Path is not disabled", "warning", path.gameObject);
+                    DLog.Log("Ferr2D_Path is not disabled", "warning", path.gameObject);
                     path.gameObject.SetActive(false);
                 }
                 path.transform.position = Vector2.zero;
@@ -140,11 +140,11 @@ public class BrimetroController : MonoBehaviour
         }
         else
         {
-            foreach(Brimetro2D_Path path in icyFill)
+            foreach(Ferr2D_Path path in icyFill)
             {
                 if (path.gameObject.activeSelf)
                 {
-                    DLog.Log("Brimetro2D_Path is not disabled", "warning", path.gameObject);
+                    DLog.Log("Ferr2D_Path is not disabled", "warning", path.gameObject);
                     path.gameObject.SetActive(false);
                 }
                 path.transform.position = Vector2.zero;
@@ -168,11 +168,11 @@ public class BrimetroController : MonoBehaviour
         }
         else
         {
-            foreach (Brimetro2D_Path path in icyEdge)
+            foreach (Ferr2D_Path path in icyEdge)
             {
                 if (path.gameObject.activeSelf)
                 {
-                    DLog.Log("Brimetro2D_Path is not disabled", "warning", path.gameObject);
+                    DLog.Log("Ferr2D_Path is not disabled", "warning", path.gameObject);
                     path.gameObject.SetActive(false);
                 }
                 path.transform.position = Vector2.zero;
@@ -311,9 +311,9 @@ public class BrimetroController : MonoBehaviour
         {
             var pos = (leftBottom 
                       + Vector2.up * (rightTop.y - leftBottom.y + 0.5f + 
-                                      Random.Range(-brimetroFillerRandom.y, brimetroFillerRandom.y))
+                                      Random.Range(-ferrFillerRandom.y, ferrFillerRandom.y))
                       + Vector2.right * (i - 0.5f + 
-                                         Random.Range(-brimetroFillerRandom.x, brimetroFillerRandom.x)));
+                                         Random.Range(-ferrFillerRandom.x, ferrFillerRandom.x)));
             fillList.Add(pos - chunkPos);
             edgeList.Add(pos);
         }
@@ -324,28 +324,28 @@ public class BrimetroController : MonoBehaviour
                    rightTop + Vector2.up * 0.5f - Vector2.right * 0.5f, 
                    chunk);
         // The terrain type is read when the coroutine resumes, not when it started.
-        AddEdge(edgeList, chunk, MapGenerator.instance.prevBrimetroType);
+        AddEdge(edgeList, chunk, MapGenerator.instance.prevFerrType);
 
         // The bottom-right corner is added after the edge is built and closes the fill polygon.
         fillList.Add(leftBottom - chunkPos - Vector2.up * 0.5f + Vector2.right * (rightTop.x - leftBottom.x - 0.5f));
-        AddFill(fillList, chunk, MapGenerator.instance.prevBrimetroType);
+        AddFill(fillList, chunk, MapGenerator.instance.prevFerrType);
     }
 
     public void Reset()
     {
-        foreach (Brimetro2D_Path path in rockyFill)
+        foreach (Ferr2D_Path path in rockyFill)
         {
             path.gameObject.SetActive(false);
         }
-        foreach (Brimetro2D_Path path in rockyEdge)
+        foreach (Ferr2D_Path path in rockyEdge)
         {
             path.gameObject.SetActive(false);
         }
-        foreach (Brimetro2D_Path path in icyFill)
+        foreach (Ferr2D_Path path in icyFill)
         {
             path.gameObject.SetActive(false);
         }
-        foreach (Brimetro2D_Path path in icyEdge)
+        foreach (Ferr2D_Path path in icyEdge)
         {
             path.gameObject.SetActive(false);
         }
@@ -363,7 +363,7 @@ public class BrimetroController : MonoBehaviour
 
     public void Remove(Chunk chunk)
     {
-        foreach (Brimetro2D_Path path in rockyFill)
+        foreach (Ferr2D_Path path in rockyFill)
         {
             // Every active pooled object has a dictionary entry, added when it was activated, so
             // the lookup is reached only for keyed objects.
@@ -373,7 +373,7 @@ public class BrimetroController : MonoBehaviour
                 rockyFillChunk.Remove(path.gameObject);
             }
         }
-        foreach (Brimetro2D_Path path in rockyEdge)
+        foreach (Ferr2D_Path path in rockyEdge)
         {
             if (path.gameObject.activeSelf && rockyEdgeChunk[path.gameObject] == chunk)
             {
@@ -392,7 +392,7 @@ public class BrimetroController : MonoBehaviour
             }
         }
 
-        foreach (Brimetro2D_Path path in icyFill)
+        foreach (Ferr2D_Path path in icyFill)
         {
             if (path.gameObject.activeSelf && icyFillChunk[path.gameObject] == chunk)
             {
@@ -400,7 +400,7 @@ public class BrimetroController : MonoBehaviour
                 icyFillChunk.Remove(path.gameObject);
             }
         }
-        foreach (Brimetro2D_Path path in icyEdge)
+        foreach (Ferr2D_Path path in icyEdge)
         {
             if (path.gameObject.activeSelf && icyEdgeChunk[path.gameObject] == chunk)
             {
